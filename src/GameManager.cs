@@ -657,9 +657,7 @@ public partial class GameManager : MonoBehaviour {
                     int scane = System.Convert.ToInt32(couts[0]);
                     if (SceneManager.sceneCountInBuildSettings > scane)
                     {
-                        // GetSceneAt indexes loaded scenes, not build settings, so an index past
-                        // the loaded count throws even when it passes this check.
-                        LoadScane(SceneManager.GetSceneAt(scane).name);
+                        LoadScane(Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(scane)));
                     }
                 }
                 break;
@@ -680,9 +678,7 @@ public partial class GameManager : MonoBehaviour {
                 ensw = "ERROR: THIS CODE IS NOT...";
                 break;
         }
-        // couts is formatted as an array object, so its type name appears instead of the
-        // arguments.
-        return string.Format("{0}::{1}::{2}", code, couts, ensw);
+        return string.Format("{0}::{1}::{2}", code, string.Join(" ", couts), ensw);
     }
 
     /// <summary>

@@ -14,8 +14,7 @@ public partial class GameManager : MonoBehaviour
 {
     /// <summary>
     /// Player progress and settings written to the save files with XmlSerializer. Only public
-    /// fields and properties with public setters are stored, so get-only private-set properties
-    /// such as PlayerScore and NumberOfKills are not written, and NonSerialized members are rebuilt
+    /// fields and properties with public setters are stored, and NonSerialized members are rebuilt
     /// by DownloadedData.
     /// </summary>
     [Serializable]
@@ -91,9 +90,7 @@ public partial class GameManager : MonoBehaviour
                 rllist.Add(ScreenResolution);
                 if (OldScreenResolutions == ScreenResolution)
                 {
-                    // index is i - 1 because the entry just added is element i - 2 of the list;
-                    // the saved match therefore selects one step larger.
-                    index = i - 1;
+                    index = i - 2;
                 }
                 ScreenResolution = new Vector2Int(rl.x * i, rl.y * i);
             }
@@ -122,7 +119,7 @@ public partial class GameManager : MonoBehaviour
         }
         public event DataHelp dataHelpd;
 
-        public float Intensity { get; private set; }
+        public float Intensity { get; set; }
 
         public void SetIntensity(float value)
         {
@@ -134,7 +131,7 @@ public partial class GameManager : MonoBehaviour
             return (int)(Intensity * 10f - 1);
         }
 
-        public string LanguageName { get; private set; }
+        public string LanguageName { get; set; }
         public void SetLanguage(string language)
         {
             if (LanguageManager.Instance.IsCultureSupported(language))
@@ -159,10 +156,10 @@ public partial class GameManager : MonoBehaviour
             Debug.Log("New Language: " + LanguageName + "\n CurrentlyLoadedCulture: " + LanguageManager.Instance.CurrentlyLoadedCulture);
         }
 
-        public int NumberOfVisits { get; private set; }
+        public int NumberOfVisits { get; set; }
 
-        public int PlayerHealth { get; private set; }
-        public int PlayerScore { get; private set; }
+        public int PlayerHealth { get; set; }
+        public int PlayerScore { get; set; }
         /// <summary>
         /// Only values below 350 apply, which caps a single gain. Negative values such as BuyItem's
         /// price always pass, so this method is also used for spending.
@@ -173,10 +170,10 @@ public partial class GameManager : MonoBehaviour
                 PlayerScore += value;
         }
 
-        public int PlayerLevel { get; private set; }
-        public int PlayerExperience { get; private set; }
+        public int PlayerLevel { get; set; }
+        public int PlayerExperience { get; set; }
 
-        public int NextPlayerExperience { get; private set; }
+        public int NextPlayerExperience { get; set; }
 
         /// <summary>
         /// Carries leftover experience across several levels. With level 0, 500 experience gives
@@ -534,13 +531,13 @@ public partial class GameManager : MonoBehaviour
         public delegate void UploadedItems();
         public event UploadedItems uploadedItems;
 
-        public int NumberOfKills { get; private set; }
+        public int NumberOfKills { get; set; }
 
         public void AddNumberOfKills()
         {
             ++NumberOfKills;
         }
-        public int NumberOfDeaths { get; private set; }
+        public int NumberOfDeaths { get; set; }
         public int NumberOfDamage;
         public void AddNumberOfDeaths()
         {
@@ -548,10 +545,10 @@ public partial class GameManager : MonoBehaviour
         }
         [NonSerialized]
         private float gameTime = 0;
-        public float GameTime { get; private set; }
+        public float GameTime { get; set; }
 
-        public int activeChapter { get; private set; }
-        public int activeLevel { get; private set; }
+        public int activeChapter { get; set; }
+        public int activeLevel { get; set; }
 
         public bool FullScreen = true;
         public float SoundVolume = 0.5f;
@@ -893,7 +890,7 @@ public partial class GameManager : MonoBehaviour
             PlayerScore = 100;
             PlayerExperience = PlayerLevel = 0;
             // With level 0 and 0 experience, this sets the first threshold to 400.
-            SetPlayerExperience(0);
+            NextPlayerExperience = (1 + PlayerLevel) * 400;
             PlayerHealth = 100;
 
             NumberOfDeaths = NumberOfKills = NumberOfDamage = 0;

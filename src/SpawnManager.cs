@@ -920,10 +920,10 @@ public class SpawnManager : MonoBehaviour
         }
         public GameObject SpawnBoss()
         {
-            // _cooldownBooss is never increased in the code shown, so this only returns a boss
-            // when cooldownBoss is set below zero.
+            _cooldownBooss += Time.deltaTime;
             if (_cooldownBooss > cooldownBoss)
             {
+                _cooldownBooss = 0;
                 return _waveSettings.SpawnBoss();
             }
             return null;

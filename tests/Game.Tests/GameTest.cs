@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Every test starts from a reset engine, with its own save folder and Steam not running unless it
+/// says otherwise; the scenes are the start's own (examples/Start).
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Environment.SetEnvironmentVariable("STEAM_RUNNING", "0");
+        Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
+        Environment.SetEnvironmentVariable("STEAM_UI_LANGUAGE", null);
+        Environment.SetEnvironmentVariable("GAME_HTTP_PROXY", "http://127.0.0.1:9");
+        Engine.Reset();
+        Engine.LogToConsole = false;
+        Directory.CreateDirectory(dataPath);
+        Application.persistentDataPath = dataPath;
+        Scenes.Register();
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(dataPath, true);
+    }
+
+    protected static GameManager.Data Data { get { return GameManager.gameManager.data; } }
+
+    /// <summary>Starts the game and runs it until it has faded into MainMenu.</summary>
+    protected static void StartToMenu()
+    {
+        Engine.Start("StartScane");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !GameManager.LoadingLevel(), 10));
+    }
+
+    protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindAnyObjectByType<T>(); }
+}
