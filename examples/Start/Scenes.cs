@@ -139,12 +139,13 @@ public static class Scenes
         Engine.Set(gm, "_itemsSkins", skins);
     }
 
-    /// <summary>The first scene: the game manager with its catalogue, and the UI manager.</summary>
+    /// <summary>The first scene: the game manager with its catalogue, a camera, the UI manager.</summary>
     public static void StartScane()
     {
         var gm = Obj("GameManager");
         Catalogue(gm.AddComponent<GameManager>());
         gm.SetActive(true);
+        Camera();
 
         var ui = Obj("UIManager");
         var cursor = Ui<Image>("Cursor", ui.transform);

@@ -14,7 +14,10 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-    protected GameTest()
+    protected GameTest() { NewSession(); }
+
+    /// <summary>A new run of the game: the engine reset, the same save folder.</summary>
+    protected void NewSession()
     {
         Environment.SetEnvironmentVariable("STEAM_RUNNING", "0");
         Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
