@@ -1,10 +1,14 @@
 // The host's part of Unity: the game's scenes as their scene files would hold them. Each builder
 // creates the scene's objects inactive, sets their serialized fields as the Inspector does, then
 // activates them, so Awake sees the scene's values. Art is blank placeholders.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 public static class Scenes
 {
@@ -13,6 +17,40 @@ public static class Scenes
     {
         Engine.AddScene("StartScane", StartScane);
         Engine.AddScene("MainMenu", MainMenu);
+        Engine.AddScene("Screensaver0", Screensaver);
+        Engine.AddScene("Level0", () => Level(5, false));
+        Engine.AddScene("Level1", () => Level(10, false));
+        Engine.AddScene("Level2", () => Level(15, false));
+        Engine.AddScene("OpenWorld", () => Level(1, true));
+        // The project's physics settings: shots pass through their own side and the pickups.
+        foreach (var pair in new[] { new[] { Player, PlayerShot }, new[] { Enemy, EnemyShot }, new[] { PlayerShot, EnemyShot },
+                                     new[] { PlayerShot, PlayerShot }, new[] { EnemyShot, EnemyShot }, new[] { Pickup, PlayerShot },
+                                     new[] { Pickup, EnemyShot }, new[] { Pickup, Enemy } })
+            Physics2D.IgnoreLayerCollision(pair[0], pair[1]);
+    }
+
+    public const int Player = 8, PlayerShot = 9, Enemy = 10, EnemyShot = 11, Pickup = 12;
+
+    /// <summary>An object of one of a script's private [Serializable] classes, with its fields set.</summary>
+    public static object Nested(Type owner, string type, params object[] fields)
+    {
+        var o = Activator.CreateInstance(owner.GetNestedType(type, BindingFlags.NonPublic | BindingFlags.Public), true);
+        for (int i = 0; i < fields.Length; i += 2) Engine.Set(o, (string)fields[i], fields[i + 1]);
+        return o;
+    }
+
+    public static Array ArrayOf(Type owner, string type, params object[] items)
+    {
+        var a = Array.CreateInstance(owner.GetNestedType(type, BindingFlags.NonPublic | BindingFlags.Public), items.Length);
+        for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i);
+        return a;
+    }
+
+    public static AudioSource Audio(string name, Transform parent, float seconds)
+    {
+        var source = Child(name, parent).AddComponent<AudioSource>();
+        source.clip = AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
+        return source;
     }
 
     public static Sprite Placeholder(string name)
@@ -74,9 +112,10 @@ public static class Scenes
     }
 
     /// <summary>A projectile: moves up its own axis, hurts what it meets, times out.</summary>
-    public static GameObject Projectile(string name, int damage, float speed)
+    public static GameObject Projectile(string name, int damage, float speed, int layer = PlayerShot)
     {
         var p = Engine.Prefab(name);
+        p.layer = layer;
         Engine.Set(p.AddComponent<Movemet>(), "velocity", new Vector2(0, speed));
         Engine.Set(p.GetComponent<Movemet>(), "movUp", true);
         Engine.Set(p.AddComponent<Damage>(), "damage", damage);
@@ -174,25 +213,12 @@ public static class Scenes
     public static void MainMenu()
     {
         Camera();
-        var es = Obj("EventSystem");
-        var eventSystem = es.AddComponent<EventSystem>();
-        es.SetActive(true);
-
-        var canvas = Obj("Canvas");
-        canvas.AddComponent<RectTransform>();
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<CanvasScaler>();
-        canvas.AddComponent<PixelPerfectUI>();
+        var canvas = Canvas();
         var t = canvas.transform;
-        var menu = canvas.AddComponent<UIMenu>();
-        var play = Child("Play", t);
-        Engine.Set(menu, "eventSystem", eventSystem);
-        Engine.Set(menu, "StartCurrentSelectedGameObject", play);
-
+        var menu = Menu(canvas);
         Engine.Set(menu, "EnablePlayer", true);
         Engine.Set(menu, "NamePlayer", Ui<Text>("NamePlayer", t));
         Engine.Set(menu, "IconPlayer", Ui<Image>("IconPlayer", t));
-        Engine.Set(menu, "CountPlayer", Ui<Text>("CountPlayer", t));
         Engine.Set(menu, "LevelPlayer", Ui<Text>("LevelPlayer", t));
         Engine.Set(menu, "ExpPlayer", Ui<Image>("ExpPlayer", t));
 
@@ -200,13 +226,6 @@ public static class Scenes
         Engine.Set(menu, "ScreenResolutionsUI", Ui<Dropdown>("Resolution", t));
         Engine.Set(menu, "LanguageUI", Ui<Dropdown>("Language", t));
         ((Dropdown)Engine.Get(menu, "LanguageUI")).AddOptions(new List<string> { "English", "Русский", "Español" });
-        Engine.Set(menu, "FullScreenUI", Ui<Toggle>("FullScreen", t));
-        Engine.Set(menu, "GlitchUI", Ui<Toggle>("Glitch", t));
-        Engine.Set(menu, "SoundUI", Ui<Slider>("Sound", t));
-        var intensity = Ui<Slider>("Intensity", t);
-        intensity.maxValue = 9;
-        intensity.wholeNumbers = true;
-        Engine.Set(menu, "IntensityUI", intensity);
 
         Engine.Set(menu, "EnableLevels", true);
         var chapters = new Image[3];
@@ -230,6 +249,232 @@ public static class Scenes
         Store(menu, t);
         Leaderboard(t);
         canvas.SetActive(true);
+    }
+
+    /// <summary>An inactive canvas with the event system beside it.</summary>
+    public static GameObject Canvas()
+    {
+        var es = Obj("EventSystem");
+        es.AddComponent<EventSystem>();
+        es.SetActive(true);
+        var canvas = Obj("Canvas");
+        canvas.AddComponent<RectTransform>();
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<CanvasScaler>();
+        canvas.AddComponent<PixelPerfectUI>();
+        return canvas;
+    }
+
+    /// <summary>The menu script with what every scene's menu holds: score and the settings controls.</summary>
+    public static UIMenu Menu(GameObject canvas)
+    {
+        var t = canvas.transform;
+        var menu = canvas.AddComponent<UIMenu>();
+        Engine.Set(menu, "eventSystem", UnityEngine.Object.FindAnyObjectByType<EventSystem>());
+        Engine.Set(menu, "StartCurrentSelectedGameObject", Child("Play", t));
+        Engine.Set(menu, "CountPlayer", Ui<Text>("CountPlayer", t));
+        Engine.Set(menu, "FullScreenUI", Ui<Toggle>("FullScreen", t));
+        Engine.Set(menu, "GlitchUI", Ui<Toggle>("Glitch", t));
+        Engine.Set(menu, "SoundUI", Ui<Slider>("Sound", t));
+        var intensity = Ui<Slider>("Intensity", t);
+        intensity.maxValue = 9;
+        intensity.wholeNumbers = true;
+        Engine.Set(menu, "IntensityUI", intensity);
+        return menu;
+    }
+
+    /// <summary>The screensaver: its video, then the chapter's first level.</summary>
+    public static void Screensaver()
+    {
+        Camera();
+        var canvas = Canvas();
+        var go = Child("Screensaver", canvas.transform);
+        var manager = go.AddComponent<ScreensaverManager>();
+        Engine.Set(manager, "image", Ui<RawImage>("Video", canvas.transform));
+        Engine.Set(manager, "videoCilp", new VideoClip { name = "Intro", length = 3 });
+        Engine.Set(manager, "videoPlayer", go.AddComponent<VideoPlayer>());
+        Engine.Set(manager, "audioSource", Audio("Sound", go.transform, 3));
+        var next = new UnityEvent();
+        next.AddListener(() => manager.ScaneButton("Level0"));
+        Engine.Set(manager, "Next", next);
+        canvas.SetActive(true);
+    }
+
+    public static GameObject Enemies(string name, int health, int count, GameObject shot)
+    {
+        var e = Engine.Prefab(name);
+        e.tag = "Enemy";
+        e.layer = Enemy;
+        e.transform.localScale = new Vector3(1, 1, 1);
+        e.AddComponent<BoxCollider2D>().size = new Vector2(16, 16);
+        var hp = e.AddComponent<Health>();
+        Engine.Set(hp, "hero", heroes.Enemy);
+        Engine.Set(hp, "_maxhealth", health);
+        Engine.Set(hp, "_health", health);
+        hp.Count = count;
+        Engine.Set(hp, "time", 0.5f);
+        Engine.Set(hp, "sprite", e.AddComponent<SpriteRenderer>());
+        var enemy = e.AddComponent<Enemy>();
+        Engine.Set(enemy, "collider", e.GetComponent<BoxCollider2D>());
+        Engine.Set(enemy, "health", hp);
+        Engine.Set(enemy, "speed", 6f);
+        Engine.Set(enemy, "CooldownMovement", 2f);
+        Engine.Set(enemy, "CooldownAttack", 1f);
+        Engine.Set(enemy, "DurationAttack", 0.5f);
+        var gun = Child("Gun", e.transform);
+        gun.transform.localRotation = Quaternion.Euler(0, 0, 180);
+        Engine.Set(gun.AddComponent<Weapon>(), "hero", enemy);
+        Engine.Set(gun.GetComponent<Weapon>(), "projectile", shot);
+        Engine.Set(gun.GetComponent<Weapon>(), "cooldown", 0.4f);
+        return e;
+    }
+
+    public static GameObject PickupPrefab<T>(string name) where T : Component
+    {
+        var p = Engine.Prefab(name);
+        p.layer = Pickup;
+        p.AddComponent<BoxCollider2D>().isTrigger = true;
+        Engine.Set(p.AddComponent<T>(), "PrefabEffect", Engine.Prefab("Sparkle"));
+        Engine.Set(p.AddComponent<Movemet>(), "velocity", new Vector2(0, -40));
+        Engine.Set(p.AddComponent<DestroyTimer>(), "Timer", 8f);
+        return p;
+    }
+
+    /// <summary>
+    /// A level scene: the chapter's levels of waves (or the open world), the player with bonuses,
+    /// dialogs, and the menus for pause and the result.
+    /// </summary>
+    public static void Level(int levels, bool openWorld)
+    {
+        Camera();
+        var canvas = Canvas();
+        var t = canvas.transform;
+        var menu = Menu(canvas);
+        foreach (var name in new[] { "PauseMenuObj", "FinishMenuObj", "FinishGameMenuObj" })
+        {
+            Engine.Set(menu, name, Menu(name, t));
+            if (name != "FinishGameMenuObj") Engine.Set(menu, name + "Button", Child(name + "Button", t));
+        }
+        var help = Ui<HelpController>("Help", t);
+        Engine.Set(help, "HelpObject", help.gameObject.AddComponent<Image>());
+        foreach (var name in new[] { "HelpPrefabMouse", "HelpPrefabJoystick", "HelpPrefabKeyboard" }) Engine.Set(help, name, Placeholder(name));
+
+        var dialogs = Ui<Dialogs>("Dialogs", t);
+        var panel = Ui<Text>("DialogText", t);
+        Engine.Set(dialogs, "panels", ArrayOf(typeof(Dialogs), "DialogPanel", Nested(typeof(Dialogs), "DialogPanel",
+            "Panel", panel.gameObject, "Icon", Ui<Image>("DialogIcon", t), "PanelText", panel.transform, "Text", panel,
+            "Animator", Ui<Animator>("DialogAnimator", t), "AnimatorIcon", Ui<Animator>("IconAnimator", t))));
+        var start = Nested(typeof(Dialogs), "Dialog", "NumberWave", 0, "message", ArrayOf(typeof(Dialogs), "Message",
+            Nested(typeof(Dialogs), "Message", "Keys", new[] { "Chapter 1 Discription" }, "TriggerName", "Talk")));
+        Engine.Set(dialogs, "LevelsDialogs", ArrayOf(typeof(Dialogs), "ArrayDialog",
+            Nested(typeof(Dialogs), "ArrayDialog", "dialogs", ArrayOf(typeof(Dialogs), "Dialog", start))));
+        Engine.Set(dialogs, "audioSource", Audio("Typing", t, 0.1f));
+
+        var shot = Projectile("Shot", 10, 300);
+        var enemyShot = Projectile("EnemyShot", 5, 150, EnemyShot);
+        var enemy = Enemies("Enemy", 20, 20, enemyShot);
+        var boss = Enemies("Boss", 200, 150, enemyShot);
+        var heal = PickupPrefab<AddHealth>("Heal");
+        Engine.Set(heal.GetComponent<AddHealth>(), "health", 30);
+        var score = PickupPrefab<AddScore>("Coins");
+        Engine.Set(score.GetComponent<AddScore>(), "ScoreMin", 5);
+        Engine.Set(score.GetComponent<AddScore>(), "ScoreMax", 15);
+        var drone = Engine.Prefab("Drone");
+        var droneHealth = drone.AddComponent<Health>();
+        Engine.Set(droneHealth, "_maxhealth", 50);
+        Engine.Set(droneHealth, "_health", 50);
+        var dron = drone.AddComponent<Dron>();
+        var look = drone.AddComponent<LookAt>();
+        Engine.Set(look, "goal", heroes.Enemy);
+        Engine.Set(look, "speed", 5f);
+        Engine.Set(dron, "health", droneHealth);
+        Engine.Set(dron, "speed", 6f);
+        Engine.Set(dron, "lookAt", look);
+        Engine.Set(dron, "CooldownAttack", 1f);
+        Engine.Set(dron, "DurationAttack", 1f);
+        var droneGun = Child("Gun", drone.transform);
+        Engine.Set(droneGun.AddComponent<Weapon>(), "hero", dron);
+        Engine.Set(droneGun.GetComponent<Weapon>(), "projectile", shot);
+        Engine.Set(droneGun.GetComponent<Weapon>(), "cooldown", 0.3f);
+        var box = PickupPrefab<BonusObject>("Bonus Box");
+        var armor = BonusPrefab<Armor>("Armor", 10);
+        Engine.Set(armor.GetComponent<Armor>(), "Charges", 3f);
+        var regeneration = BonusPrefab<Regeneration>("Regeneration", 5);
+        Engine.Set(regeneration.GetComponent<Regeneration>(), "Force", 2f);
+        var droneBonus = BonusPrefab<DronBonus>("Drone Bonus", 15);
+        Engine.Set(droneBonus.GetComponent<DronBonus>(), "PrefabDron", dron);
+        Engine.Set(box.GetComponent<BonusObject>(), "PrefabBonus", new[] { armor, regeneration, droneBonus });
+        var debris = Engine.Prefab("Debris");
+        debris.AddComponent<BoxCollider2D>().isTrigger = true;
+        Engine.Set(debris.AddComponent<Damage>(), "damage", 15);
+        Engine.Set(debris.AddComponent<Movemet>(), "velocity", new Vector2(0, -60));
+        Engine.Set(debris.GetComponent<Movemet>(), "rotation", new Vector2(-90, 90));
+        Engine.Set(debris.AddComponent<DestroyTimer>(), "Timer", 8f);
+        var pickups = new[] { heal, score, box };
+
+        var spawn = Obj("SpawnManager");
+        spawn.transform.position = new Vector3(0, 150);
+        var manager = spawn.AddComponent<SpawnManager>();
+        Engine.Set(manager, "uIMenu", menu);
+        Engine.Set(manager, "dialogs", dialogs);
+        Engine.Set(manager, "spawnMapX", 200f);
+        foreach (var name in new[] { "UITextMassager", "UIText", "UIStats", "UIFinishText", "UIExpText" }) Engine.Set(manager, name, Ui<Text>(name, t));
+        foreach (var name in new[] { "UIFinishImage", "UIExp", "UIExpLast" }) Engine.Set(manager, name, Ui<Image>(name, t));
+        Engine.Set(manager, "Defeat", Placeholder("Defeat"));
+        Engine.Set(manager, "Victory", Placeholder("Victory"));
+        Engine.Set(manager, "audioSourceMassager", Audio("Typing", spawn.transform, 0.1f));
+        Engine.Set(manager, "audioSourceMassager2", Audio("Speaker", spawn.transform, 2));
+        foreach (var name in new[] { "audioClipEnemy", "audioClipVictory", "audioClipDefeat" }) Engine.Set(manager, name, AudioClip.Create(name, 88200, 1, 44100, false));
+        Engine.Set(manager, "Cooldown", 3f);
+        Engine.Set(manager, "imageText", Ui<Image>("Series", t));
+        var badges = new Sprite[5];
+        for (int i = 0; i < 5; i++) badges[i] = Placeholder("Series " + (i + 1));
+        Engine.Set(manager, "spritesText", badges);
+        Engine.Set(manager, "imageAnimator", Ui<Animator>("SeriesAnimator", t));
+        Engine.Set(manager, "OpenWorld", openWorld);
+        var settings = new object[levels];
+        for (int i = 0; i < levels; i++)
+        {
+            // Each level has one wave more than the one before; its last wave is the boss.
+            var waves = new object[2 + i / 3];
+            for (int w = 0; w < waves.Length; w++)
+                waves[w] = w < waves.Length - 1
+                    ? Nested(typeof(SpawnManager), "WaveSettings", "PrefabEnemis", new[] { enemy }, "NumberEnemiesWave", 3 + w, "Cooldown", 1f)
+                    : Nested(typeof(SpawnManager), "WaveSettings", "PrefabEnemis", new[] { enemy }, "PrefabBoss", boss, "NumberEnemiesWave", 1, "Cooldown", 1f);
+            settings[i] = Nested(typeof(SpawnManager), "LevelSettings", "waveSettings", ArrayOf(typeof(SpawnManager), "WaveSettings", waves),
+                "MaxEnemy", 3, "Bonuses", pickups, "cooldownBonuses", 6f, "Garbage", new[] { debris }, "cooldownGarbage", 9f);
+        }
+        Engine.Set(manager, "levelSettings", ArrayOf(typeof(SpawnManager), "LevelSettings", settings));
+        Engine.Set(manager, "levelOpenWorldSetting", Nested(typeof(SpawnManager), "LevelSettingsOpenWorld",
+            "_waveSettings", Nested(typeof(SpawnManager), "WaveSettings", "PrefabEnemis", new[] { enemy }, "PrefabBoss", boss, "Cooldown", 1.5f),
+            "cooldownBoss", 30f, "Bonuses", pickups, "cooldownBonuses", 6f, "Garbage", new[] { debris }, "cooldownGarbage", 9f));
+        foreach (var e in new[] { "StartLevel", "NextLevel" })
+            ((UnityEvent<int, int>)Engine.Get(manager, e)).AddListener(dialogs.ActiveDialog);
+
+        var player = Obj("Player");
+        player.tag = "Player";
+        player.layer = Player;
+        player.transform.position = new Vector3(0, -200);
+        player.AddComponent<BoxCollider2D>().size = new Vector2(16, 16);
+        var hp = player.AddComponent<Health>();
+        Engine.Set(hp, "hero", heroes.Player);
+        Engine.Set(hp, "textHealth", Ui<Text>("PlayerHealth", t));
+        Engine.Set(hp, "lineHealth", Ui<Image>("PlayerHealthLine", t));
+        var hero = player.AddComponent<Player>();
+        Engine.Set(hero, "collider", player.GetComponent<BoxCollider2D>());
+        Engine.Set(hero, "health", hp);
+        Engine.Set(hero, "speed", 10f);
+        Engine.Set(hero, "head", Ui<Image>("Head", t));
+        Engine.Set(hero, "spritesHead", new[] { Placeholder("Head 0"), Placeholder("Head 1"), Placeholder("Head 2") });
+        Engine.Set(hero, "spritesHeadAttack", new[] { Placeholder("Attack 0"), Placeholder("Attack 1"), Placeholder("Attack 2") });
+        var bonuses = player.AddComponent<BonusManager>();
+        Engine.Set(bonuses, "uiBonuses", Ui<RectTransform>("Bonuses", t));
+        Engine.Set(bonuses, "player", hero);
+        Engine.Set(bonuses, "bonusesImage", new[] { Ui<Image>("Bonus 1", t), Ui<Image>("Bonus 2", t), Ui<Image>("Bonus 3", t), Ui<Image>("Bonus 4", t) });
+
+        canvas.SetActive(true);
+        player.SetActive(true);
+        spawn.SetActive(true);
     }
 
     static void Store(UIMenu menu, Transform t)

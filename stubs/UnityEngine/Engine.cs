@@ -262,7 +262,11 @@ namespace UnityEngine
                 if (active && !b.awoken)
                 {
                     b.awoken = true;
-                    if (b is MonoBehaviour m) Send(m, "Awake");
+                    if (b is MonoBehaviour m)
+                    {
+                        Serializer.Fill(m);
+                        Send(m, "Awake");
+                    }
                 }
                 if (b.destroyed || go.destroyed) continue;
                 bool on = active && go.activeInHierarchy && b.enabledValue;

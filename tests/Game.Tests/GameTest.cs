@@ -44,5 +44,28 @@ public abstract class GameTest : IDisposable
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !GameManager.LoadingLevel(), 10));
     }
 
+    /// <summary>Loads a scene through the game and runs until its fade in has ended.</summary>
+    protected static void ToScene(string name)
+    {
+        GameManager.LoadScane(name);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == name && !GameManager.LoadingLevel(), 10));
+    }
+
+    /// <summary>A key or button pressed for one frame.</summary>
+    protected static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Engine.RunFrames(1);
+        Input.SetKey(key, false);
+    }
+    protected static void Press(string button)
+    {
+        Input.SetButton(button, true);
+        Engine.RunFrames(1);
+        Input.SetButton(button, false);
+    }
+
+    protected static object Field(object target, string name) { return Engine.Get(target, name); }
+
     protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindAnyObjectByType<T>(); }
 }
