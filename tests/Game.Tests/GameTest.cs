@@ -47,6 +47,7 @@ public abstract class GameTest : IDisposable
     /// <summary>Loads a scene through the game and runs until its fade in has ended.</summary>
     protected static void ToScene(string name)
     {
+        Assert.True(Engine.RunUntil(() => !GameManager.LoadingLevel(), 5));
         GameManager.LoadScane(name);
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == name && !GameManager.LoadingLevel(), 10));
     }
