@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
     {
         Environment.SetEnvironmentVariable("STEAM_RUNNING", "0");
         Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
+        Environment.SetEnvironmentVariable("STEAM_PERSONA_NAME", null);
         Environment.SetEnvironmentVariable("STEAM_UI_LANGUAGE", null);
         Environment.SetEnvironmentVariable("GAME_HTTP_PROXY", "http://127.0.0.1:9");
         Engine.Reset();
