@@ -29,6 +29,14 @@ public static class Scenes
             Physics2D.IgnoreLayerCollision(pair[0], pair[1]);
     }
 
+    /// <summary>The prefabs that the scenes made, by name, as an asset database would hold them.</summary>
+    public static Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
+
+    public static GameObject Prefab(string name)
+    {
+        return Prefabs[name] = Engine.Prefab(name);
+    }
+
     public const int Player = 8, PlayerShot = 9, Enemy = 10, EnemyShot = 11, Pickup = 12;
 
     /// <summary>An object of one of a script's private [Serializable] classes, with its fields set.</summary>
@@ -96,7 +104,7 @@ public static class Scenes
     public static GameManager.Item Item(string key, GameManager.Item.TypeItem type, int price, int level, GameObject prefab)
     {
         var item = new GameManager.Item();
-        var ui = Engine.Prefab(key + " UI");
+        var ui = Prefab(key + " UI");
         ui.AddComponent<RectTransform>();
         ui.AddComponent<Image>().sprite = Placeholder(key);
         Engine.Set(item, "_Name", key + " Name");
@@ -114,7 +122,7 @@ public static class Scenes
     /// <summary>A projectile: moves up its own axis, hurts what it meets, times out.</summary>
     public static GameObject Projectile(string name, int damage, float speed, int layer = PlayerShot)
     {
-        var p = Engine.Prefab(name);
+        var p = Prefab(name);
         p.layer = layer;
         Engine.Set(p.AddComponent<Movemet>(), "velocity", new Vector2(0, speed));
         Engine.Set(p.GetComponent<Movemet>(), "movUp", true);
@@ -125,24 +133,24 @@ public static class Scenes
         return p;
     }
 
-    public static GameObject WeaponPrefab(string name, GameObject projectile, float cooldown)
+    public static GameObject WeaponPrefab(string name, float cooldown)
     {
-        var w = Engine.Prefab(name);
-        Engine.Set(w.AddComponent<Weapon>(), "projectile", projectile);
+        var w = Prefab(name);
+        Engine.Set(w.AddComponent<Weapon>(), "projectile", Projectile(name + " Shot", 10, 300));
         Engine.Set(w.GetComponent<Weapon>(), "cooldown", cooldown);
         return w;
     }
 
     public static GameObject Skin(string name)
     {
-        var s = Engine.Prefab(name);
+        var s = Prefab(name);
         s.AddComponent<SpriteRenderer>().sprite = Placeholder(name);
         return s;
     }
 
     public static GameObject BonusPrefab<T>(string name, float duration) where T : Bonus
     {
-        var b = Engine.Prefab(name);
+        var b = Prefab(name);
         Engine.Set(b.AddComponent<T>(), "Duration", duration);
         Engine.Set(b.GetComponent<T>(), "Icon", Placeholder(name));
         return b;
@@ -151,15 +159,14 @@ public static class Scenes
     /// <summary>The game's catalogue: weapons of each slot, bonuses and skins.</summary>
     public static void Catalogue(GameManager gm)
     {
-        var shot = Projectile("Shot", 10, 300);
         var weapons = new List<GameManager.Item>
         {
-            Item("Blaster", GameManager.Item.TypeItem.Central, 50, 0, WeaponPrefab("Blaster", shot, 0.3f)),
-            Item("Twin Guns", GameManager.Item.TypeItem.Lateral, 80, 0, WeaponPrefab("Twin Guns", shot, 0.2f)),
-            Item("Rockets", GameManager.Item.TypeItem.Extreme, 150, 1, WeaponPrefab("Rockets", shot, 1f)),
-            Item("Laser", GameManager.Item.TypeItem.Central, 300, 2, WeaponPrefab("Laser", shot, 0.1f)),
-            Item("Cannons", GameManager.Item.TypeItem.Lateral, 200, 1, WeaponPrefab("Cannons", shot, 0.5f)),
-            Item("Mines", GameManager.Item.TypeItem.Extreme, 120, 0, WeaponPrefab("Mines", shot, 1.5f)),
+            Item("Blaster", GameManager.Item.TypeItem.Central, 50, 0, WeaponPrefab("Blaster", 0.3f)),
+            Item("Twin Guns", GameManager.Item.TypeItem.Lateral, 80, 0, WeaponPrefab("Twin Guns", 0.2f)),
+            Item("Rockets", GameManager.Item.TypeItem.Extreme, 150, 1, WeaponPrefab("Rockets", 1f)),
+            Item("Laser", GameManager.Item.TypeItem.Central, 300, 2, WeaponPrefab("Laser", 0.1f)),
+            Item("Cannons", GameManager.Item.TypeItem.Lateral, 200, 1, WeaponPrefab("Cannons", 0.5f)),
+            Item("Mines", GameManager.Item.TypeItem.Extreme, 120, 0, WeaponPrefab("Mines", 1.5f)),
         };
         var bonuses = new List<GameManager.Item>
         {
@@ -302,7 +309,7 @@ public static class Scenes
 
     public static GameObject Enemies(string name, int health, int count, GameObject shot)
     {
-        var e = Engine.Prefab(name);
+        var e = Prefab(name);
         e.tag = "Enemy";
         e.layer = Enemy;
         e.transform.localScale = new Vector3(1, 1, 1);
@@ -331,10 +338,10 @@ public static class Scenes
 
     public static GameObject PickupPrefab<T>(string name) where T : Component
     {
-        var p = Engine.Prefab(name);
+        var p = Prefab(name);
         p.layer = Pickup;
         p.AddComponent<BoxCollider2D>().isTrigger = true;
-        Engine.Set(p.AddComponent<T>(), "PrefabEffect", Engine.Prefab("Sparkle"));
+        Engine.Set(p.AddComponent<T>(), "PrefabEffect", Prefab("Sparkle"));
         Engine.Set(p.AddComponent<Movemet>(), "velocity", new Vector2(0, -40));
         Engine.Set(p.AddComponent<DestroyTimer>(), "Timer", 8f);
         return p;
@@ -379,7 +386,7 @@ public static class Scenes
         var score = PickupPrefab<AddScore>("Coins");
         Engine.Set(score.GetComponent<AddScore>(), "ScoreMin", 5);
         Engine.Set(score.GetComponent<AddScore>(), "ScoreMax", 15);
-        var drone = Engine.Prefab("Drone");
+        var drone = Prefab("Drone");
         var droneHealth = drone.AddComponent<Health>();
         Engine.Set(droneHealth, "_maxhealth", 50);
         Engine.Set(droneHealth, "_health", 50);
@@ -404,7 +411,7 @@ public static class Scenes
         var droneBonus = BonusPrefab<DronBonus>("Drone Bonus", 15);
         Engine.Set(droneBonus.GetComponent<DronBonus>(), "PrefabDron", dron);
         Engine.Set(box.GetComponent<BonusObject>(), "PrefabBonus", new[] { armor, regeneration, droneBonus });
-        var debris = Engine.Prefab("Debris");
+        var debris = Prefab("Debris");
         debris.AddComponent<BoxCollider2D>().isTrigger = true;
         Engine.Set(debris.AddComponent<Damage>(), "damage", 15);
         Engine.Set(debris.AddComponent<Movemet>(), "velocity", new Vector2(0, -60));
@@ -458,6 +465,9 @@ public static class Scenes
         player.AddComponent<BoxCollider2D>().size = new Vector2(16, 16);
         var hp = player.AddComponent<Health>();
         Engine.Set(hp, "hero", heroes.Player);
+        Engine.Set(hp, "_maxhealth", 100);
+        Engine.Set(hp, "_health", 100);
+        Engine.Set(hp, "time", 2f);
         Engine.Set(hp, "textHealth", Ui<Text>("PlayerHealth", t));
         Engine.Set(hp, "lineHealth", Ui<Image>("PlayerHealthLine", t));
         var hero = player.AddComponent<Player>();

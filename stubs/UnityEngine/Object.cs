@@ -47,6 +47,15 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Every script of the type on the active objects of the scene.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var found = new List<T>();
+            foreach (var go in Engine.objects.ToArray())
+                if (!go.destroyed && !go.IsAsset && go.activeInHierarchy) found.AddRange(go.GetComponents<T>());
+            return found.ToArray();
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Engine.Clone(original, null, false, Vector3.zero, Quaternion.identity);
