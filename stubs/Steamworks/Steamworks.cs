@@ -27,15 +27,14 @@ namespace Steamworks
     public struct SteamAPICall_t { public ulong m_SteamAPICall; }
     public struct SteamLeaderboard_t { public ulong m_SteamLeaderboard; }
     public struct SteamLeaderboardEntries_t { public ulong m_SteamLeaderboardEntries; }
-    public struct UGCHandle_t { public ulong m_UGCHandle; }
 
     public enum ELeaderboardUploadScoreMethod { k_ELeaderboardUploadScoreMethodNone, k_ELeaderboardUploadScoreMethodKeepBest, k_ELeaderboardUploadScoreMethodForceUpdate }
     public enum ELeaderboardDataRequest { k_ELeaderboardDataRequestGlobal, k_ELeaderboardDataRequestGlobalAroundUser, k_ELeaderboardDataRequestFriends, k_ELeaderboardDataRequestUsers }
 
-    public struct UserAchievementStored_t { public ulong m_nGameID; public bool m_bGroupAchievement; public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
+    public struct UserAchievementStored_t { public ulong m_nGameID; public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
     public struct GameOverlayActivated_t { public byte m_bActive; }
     public struct AvatarImageLoaded_t { public CSteamID m_steamID; public int m_iImage; public int m_iWide; public int m_iTall; }
-    public struct LeaderboardEntry_t { public CSteamID m_steamIDUser; public int m_nGlobalRank; public int m_nScore; public int m_cDetails; public UGCHandle_t m_hUGC; }
+    public struct LeaderboardEntry_t { public CSteamID m_steamIDUser; public int m_nGlobalRank; public int m_nScore; }
     public struct LeaderboardFindResult_t { public SteamLeaderboard_t m_hSteamLeaderboard; public byte m_bLeaderboardFound; }
     public struct LeaderboardScoreUploaded_t { public byte m_bSuccess; public SteamLeaderboard_t m_hSteamLeaderboard; public int m_nScore; public byte m_bScoreChanged; public int m_nGlobalRankNew; public int m_nGlobalRankPrevious; }
     public struct LeaderboardScoresDownloaded_t { public SteamLeaderboard_t m_hSteamLeaderboard; public SteamLeaderboardEntries_t m_hSteamLeaderboardEntries; public int m_cEntryCount; }
@@ -85,7 +84,6 @@ namespace Steamworks
             SteamAPI.callbacks.Add(c);
             return c;
         }
-        public void Unregister() { SteamAPI.callbacks.Remove(this); }
         internal void Dispatch(T data) { handler(data); }
     }
 

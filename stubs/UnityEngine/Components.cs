@@ -30,9 +30,7 @@ namespace UnityEngine
             pixels = new Color[width * height];
         }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void LoadRawTextureData(byte[] data) { raw = (byte[])data.Clone(); }
-        public byte[] GetRawTextureData() { return raw; }
         public void Apply() { }
     }
 
@@ -142,7 +140,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool blocksRaycasts = true;
-        public bool interactable = true;
     }
 
     public sealed class AudioClip : Object

@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static float deltaTimeValue, unscaledDeltaTimeValue;
         public static float time { get { return (float)Engine.time; } }
         public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
-        public static float fixedTime { get { return (float)Engine.fixedTime; } }
         public static float deltaTime { get { return Engine.inFixedStep ? fixedDeltaTime : deltaTimeValue; } }
         public static float unscaledDeltaTime { get { return unscaledDeltaTimeValue; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -212,10 +211,8 @@ namespace UnityEngine
             var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
             request = client.GetStringAsync(url);
         }
-        public bool isDone { get { return request.IsCompleted; } }
-        public override bool keepWaiting { get { return !isDone; } }
+        public override bool keepWaiting { get { return !request.IsCompleted; } }
         public string text { get { return request.IsCompletedSuccessfully ? request.Result : string.Empty; } }
-        public string error { get { return request.IsFaulted ? request.Exception.GetBaseException().Message : null; } }
         public void Dispose() { }
     }
 }

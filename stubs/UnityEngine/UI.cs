@@ -14,7 +14,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public bool supportRichText = true;
     }
 
     public class Image : Graphic
@@ -31,7 +30,6 @@ namespace UnityEngine.UI
 
     public class Selectable : Behaviour
     {
-        public bool interactable = true;
     }
 
     public class Toggle : Selectable
@@ -106,7 +104,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized]
         internal List<Delegate> listeners = new List<Delegate>();
-        public void RemoveAllListeners() { listeners.Clear(); }
         internal Delegate[] Listeners { get { return (listeners ?? (listeners = new List<Delegate>())).ToArray(); } }
     }
 
@@ -114,7 +111,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void Invoke() { foreach (UnityAction a in Listeners) a(); }
     }
 
@@ -122,7 +118,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Listeners) a(arg0); }
     }
 
@@ -130,7 +125,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { listeners.Remove(call); }
         public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Listeners) a(arg0, arg1); }
     }
 }
@@ -145,7 +139,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get; private set; }
         public string path { get { return SceneUtility.GetScenePathByBuildIndex(buildIndex); } }
         internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
-        public bool IsValid() { return name != null; }
     }
 
     /// <summary>Scenes are the builders that the host's part registers (Engine.AddScene), in build order.</summary>
@@ -153,17 +146,9 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static int sceneCountInBuildSettings { get { return Engine.SceneCount; } }
-        public static int sceneCount { get { return Engine.activeScene.IsValid() ? 1 : 0; } }
         public static Scene GetActiveScene() { return Engine.activeScene; }
-        /// <summary>Indexes the loaded scenes (one at a time here), not the build settings.</summary>
-        public static Scene GetSceneAt(int index)
-        {
-            if (index < 0 || index >= sceneCount) throw new ArgumentException("Invalid index: " + index);
-            return Engine.activeScene;
-        }
         /// <summary>Loads at the end of the frame.</summary>
         public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }
-        public static void LoadScene(int sceneBuildIndex) { Engine.RequestScene(Engine.SceneName(sceneBuildIndex) ?? "#" + sceneBuildIndex); }
         internal static void RaiseSceneLoaded(Scene scene)
         {
             if (sceneLoaded != null) sceneLoaded(scene, LoadSceneMode.Single);
@@ -207,7 +192,6 @@ namespace UnityEngine.Video
 
         public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { targets[trackIndex] = source; }
-        public AudioSource GetTargetAudioSource(ushort trackIndex) { AudioSource s; return targets.TryGetValue(trackIndex, out s) ? s : null; }
         public void Prepare()
         {
             preparedFrame = Time.frameCount;
