@@ -28,15 +28,15 @@ namespace Steamworks
     public struct SteamLeaderboard_t { public ulong m_SteamLeaderboard; }
     public struct SteamLeaderboardEntries_t { public ulong m_SteamLeaderboardEntries; }
 
-    public enum ELeaderboardUploadScoreMethod { k_ELeaderboardUploadScoreMethodNone, k_ELeaderboardUploadScoreMethodKeepBest, k_ELeaderboardUploadScoreMethodForceUpdate }
-    public enum ELeaderboardDataRequest { k_ELeaderboardDataRequestGlobal, k_ELeaderboardDataRequestGlobalAroundUser, k_ELeaderboardDataRequestFriends, k_ELeaderboardDataRequestUsers }
+    public enum ELeaderboardUploadScoreMethod { k_ELeaderboardUploadScoreMethodKeepBest }
+    public enum ELeaderboardDataRequest { k_ELeaderboardDataRequestGlobal }
 
     public struct UserAchievementStored_t { public ulong m_nGameID; public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
     public struct GameOverlayActivated_t { public byte m_bActive; }
-    public struct AvatarImageLoaded_t { public CSteamID m_steamID; public int m_iImage; public int m_iWide; public int m_iTall; }
+    public struct AvatarImageLoaded_t { public int m_iImage; }
     public struct LeaderboardEntry_t { public CSteamID m_steamIDUser; public int m_nGlobalRank; public int m_nScore; }
     public struct LeaderboardFindResult_t { public SteamLeaderboard_t m_hSteamLeaderboard; public byte m_bLeaderboardFound; }
-    public struct LeaderboardScoreUploaded_t { public byte m_bSuccess; public SteamLeaderboard_t m_hSteamLeaderboard; public int m_nScore; public byte m_bScoreChanged; public int m_nGlobalRankNew; public int m_nGlobalRankPrevious; }
+    public struct LeaderboardScoreUploaded_t { public byte m_bSuccess; public SteamLeaderboard_t m_hSteamLeaderboard; public int m_nScore; public byte m_bScoreChanged; public int m_nGlobalRankNew; }
     public struct LeaderboardScoresDownloaded_t { public SteamLeaderboard_t m_hSteamLeaderboard; public SteamLeaderboardEntries_t m_hSteamLeaderboardEntries; public int m_cEntryCount; }
 
     /// <summary>The queue of callbacks and call results that SteamManager's Update runs.</summary>
@@ -158,7 +158,7 @@ namespace Steamworks
             {
                 int handle = avatars.Count(a => a.Value > 0) + 1;
                 avatars[steamIDFriend.m_SteamID] = handle;
-                SteamAPI.Post(new AvatarImageLoaded_t { m_steamID = steamIDFriend, m_iImage = handle, m_iWide = 184, m_iTall = 184 });
+                SteamAPI.Post(new AvatarImageLoaded_t { m_iImage = handle });
             });
             return -1;
         }
@@ -227,10 +227,9 @@ namespace Steamworks
         {
             var list = Ranked(hSteamLeaderboard);
             ulong user = SteamUser.GetSteamID().m_SteamID;
-            SteamFriends.GetPersonaName();
+            SteamFriends.GetPersonaName(); // records the uploader's name for GetFriendPersonaName
             int index = list.FindIndex(e => e.m_steamIDUser.m_SteamID == user);
-            int previous = index < 0 ? 0 : list[index].m_nGlobalRank;
-            bool change = index < 0 || eLeaderboardUploadScoreMethod != ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest || nScore > list[index].m_nScore;
+            bool change = index < 0 || nScore > list[index].m_nScore;
             if (change)
             {
                 if (index >= 0) list.RemoveAt(index);
@@ -240,7 +239,7 @@ namespace Steamworks
             return SteamAPI.Call(new LeaderboardScoreUploaded_t
             {
                 m_bSuccess = 1, m_hSteamLeaderboard = hSteamLeaderboard, m_nScore = nScore,
-                m_bScoreChanged = (byte)(change ? 1 : 0), m_nGlobalRankNew = rank, m_nGlobalRankPrevious = previous
+                m_bScoreChanged = (byte)(change ? 1 : 0), m_nGlobalRankNew = rank
             });
         }
 

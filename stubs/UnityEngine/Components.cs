@@ -6,8 +6,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum FilterMode { Point, Bilinear }
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -20,13 +20,11 @@ namespace UnityEngine
     {
         Color[] pixels;
         byte[] raw;
-        public TextureFormat format { get; private set; }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
             pixels = new Color[width * height];
         }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
@@ -56,8 +54,7 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture }; }
     }
 
     /// <summary>Shaders exist only as the host's part registers them (Engine.AddShader).</summary>
@@ -86,15 +83,13 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        /// <summary>The last blit of the frame, for the host to look at: source, destination, material.</summary>
+        /// <summary>The last blit of the frame, for the host to look at: source and material.</summary>
         public static Texture LastSource { get; private set; }
-        public static RenderTexture LastDestination { get; private set; }
         public static Material LastMaterial { get; private set; }
         public static void Blit(Texture source, RenderTexture dest) { Blit(source, dest, null); }
         public static void Blit(Texture source, RenderTexture dest, Material mat)
         {
             LastSource = source;
-            LastDestination = dest;
             LastMaterial = mat;
         }
     }
@@ -115,7 +110,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
     }

@@ -23,14 +23,7 @@ namespace UnityEngine
         public static int frameCount { get { return Engine.FrameCount; } }
     }
 
-    public enum KeyCode
-    {
-        None, Backspace, Tab, Return, Escape, Space, UpArrow, DownArrow, RightArrow, LeftArrow,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt, Mouse0, Mouse1, Mouse2
-    }
+    public enum KeyCode { Space, F1, F2, LeftShift, LeftControl, LeftAlt }
 
     /// <summary>Input as a state: the host's part presses keys and buttons and sets axes.</summary>
     public static class Input
@@ -109,8 +102,8 @@ namespace UnityEngine
         public static CursorLockMode lockState { get; set; }
     }
 
-    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum SystemLanguage { English, Russian }
+    public enum LogType { Error, Warning, Log, Exception }
 
     /// <summary>
     /// Settings: GAME_DATA_PATH (persistentDataPath, default a folder in the user's local data),

@@ -280,7 +280,7 @@ namespace UnityEngine
                     b.isOn = false;
                     if (b is MonoBehaviour m) Send(m, "OnDisable");
                 }
-                if (!go.activeInHierarchy && b is MonoBehaviour mb) StopCoroutines(mb, null);
+                if (!go.activeInHierarchy && b is MonoBehaviour mb) StopCoroutines(mb);
             }
             foreach (var child in go.transform.children.ToArray()) Refresh(child.gameObject);
         }
@@ -326,7 +326,7 @@ namespace UnityEngine
                 }
                 if (b is MonoBehaviour mb)
                 {
-                    StopCoroutines(mb, null);
+                    StopCoroutines(mb);
                     invokes.RemoveAll(i => i.owner == mb);
                     if (b.awoken) Send(mb, "OnDestroy");
                     behaviours.Remove(mb);
@@ -346,7 +346,7 @@ namespace UnityEngine
             }
             foreach (var go in objects.ToArray())
                 if (!go.destroyed && go.transform.parentValue == null && !go.dontDestroy && !go.asset) DestroyNow(go);
-            activeScene = new Scene(name, index);
+            activeScene = new Scene(name);
             scenes[index].Value();
             SceneManager.RaiseSceneLoaded(activeScene);
         }
@@ -436,11 +436,11 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine only)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (var c in coroutines.ToArray())
             {
-                if (c.owner != owner || (only != null && c != only)) continue;
+                if (c.owner != owner) continue;
                 c.done = true;
                 coroutines.Remove(c);
             }

@@ -127,7 +127,7 @@ namespace UnityEngine
             return to;
         }
 
-        // Sets a field by name as the Inspector would (the host's part uses it to build scenes).
+        // Finds a field by name, for Engine.Set and Engine.Get (the host's part builds scenes with them).
         internal static FieldInfo Find(Type type, string name)
         {
             for (Type t = type; t != null; t = t.BaseType)

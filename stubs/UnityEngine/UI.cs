@@ -131,14 +131,12 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; private set; }
-        public int buildIndex { get; private set; }
-        public string path { get { return SceneUtility.GetScenePathByBuildIndex(buildIndex); } }
-        internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+        internal Scene(string name) { this.name = name; }
     }
 
     /// <summary>Scenes are the builders that the host's part registers (Engine.AddScene), in build order.</summary>
@@ -167,8 +165,8 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Video
 {
-    public enum VideoSource { VideoClip, Url }
-    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
+    public enum VideoSource { VideoClip }
+    public enum VideoAudioOutputMode { AudioSource }
 
     public sealed class VideoClip : Object
     {
@@ -187,11 +185,10 @@ namespace UnityEngine.Video
         int preparedFrame = -1;
         bool playing;
         float started;
-        readonly Dictionary<ushort, AudioSource> targets = new Dictionary<ushort, AudioSource>();
         public Texture texture { get; private set; }
 
         public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
-        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { targets[trackIndex] = source; }
+        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
         public void Prepare()
         {
             preparedFrame = Time.frameCount;
