@@ -109,7 +109,8 @@ public class Dron : Heroes
             //Поведение атаки дрона
             else
             {
-                // Leads the target by the x offset between its position and oldEnemyPos.
+                // Leads the target by the x offset between its position and oldEnemyPos, its
+                // position at the previous step.
                 float disVelX = transformEnemyAttack.position.x - oldEnemyPos.x;
 
                 float y;
@@ -128,6 +129,7 @@ public class Dron : Heroes
             // The move passes through the pixel-snapping helper, with distanceBuffer kept between
             // frames.
             transform.position += (Vector3)Libraries.PixelPerfect.PixelPerfectMovement(velocity * speed, ref distanceBuffer);
+            if (transformEnemyAttack) oldEnemyPos = transformEnemyAttack.position;
         }
         else
         {

@@ -642,7 +642,7 @@ public class SpawnManager : MonoBehaviour
         // The counter therefore takes about 21 ticks for any length of game. For example, a
         // gameTime of 2 counts 0, 6, 12, … 120.
         k = _gameTime * 3;
-        for (float i = 0; i <= _gameTime * 60; i += k)
+        for (float i = 0; i <= _gameTime * 60 + k / 2; i += k)
         {
             UIStats.text = text + (Mathf.Round(i * 100) / 100);
             yield return WFS;

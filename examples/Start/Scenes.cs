@@ -17,11 +17,13 @@ public static class Scenes
     {
         Engine.AddScene("StartScane", StartScane);
         Engine.AddScene("MainMenu", MainMenu);
-        Engine.AddScene("Screensaver0", Screensaver);
+        Engine.AddScene("Screensaver0", () => Screensaver("Level0"));
         Engine.AddScene("Level0", () => Level(5, false));
         Engine.AddScene("Level1", () => Level(10, false));
         Engine.AddScene("Level2", () => Level(15, false));
         Engine.AddScene("OpenWorld", () => Level(1, true));
+        Engine.AddScene("Screensaver1", () => Screensaver("Level1"));
+        Engine.AddScene("Screensaver2", () => Screensaver("Level2"));
         // The project's physics settings: shots pass through their own side and the pickups.
         foreach (var pair in new[] { new[] { Player, PlayerShot }, new[] { Enemy, EnemyShot }, new[] { PlayerShot, EnemyShot },
                                      new[] { PlayerShot, PlayerShot }, new[] { EnemyShot, EnemyShot }, new[] { Pickup, PlayerShot },
@@ -57,8 +59,13 @@ public static class Scenes
     public static AudioSource Audio(string name, Transform parent, float seconds)
     {
         var source = Child(name, parent).AddComponent<AudioSource>();
-        source.clip = AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
+        source.clip = Clip(name, seconds);
         return source;
+    }
+
+    public static AudioClip Clip(string name, float seconds)
+    {
+        return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
     }
 
     public static Sprite Placeholder(string name)
@@ -128,9 +135,18 @@ public static class Scenes
         Engine.Set(p.GetComponent<Movemet>(), "movUp", true);
         Engine.Set(p.AddComponent<Damage>(), "damage", damage);
         Engine.Set(p.GetComponent<Damage>(), "destroy", true);
+        Engine.Set(p.GetComponent<Damage>(), "prefab", Effect("Spark", 0.2f));
         Engine.Set(p.AddComponent<DestroyTimer>(), "Timer", 3f);
         p.AddComponent<BoxCollider2D>().isTrigger = true;
         return p;
+    }
+
+    /// <summary>An effect that removes itself after its time.</summary>
+    public static GameObject Effect(string name, float seconds)
+    {
+        var e = Prefab(name);
+        Engine.Set(e.AddComponent<DestroyTimer>(), "Timer", seconds);
+        return e;
     }
 
     public static GameObject WeaponPrefab(string name, float cooldown)
@@ -180,6 +196,7 @@ public static class Scenes
             Item("Red Baron", GameManager.Item.TypeItem.Skin, 100, 0, Skin("Red Baron")),
         };
         skins[0].Storage = GameManager.Item.TypePurchase.Dressed;
+        Engine.Set(Prefabs["Repair Kit"].GetComponent<RegenerationPassive>(), "Force", 1f);
         Engine.Set(gm, "_itemsWeapons", weapons);
         Engine.Set(gm, "_itemsBonuses", bonuses);
         Engine.Set(gm, "_itemsSkins", skins);
@@ -190,6 +207,9 @@ public static class Scenes
     {
         var gm = Obj("GameManager");
         Catalogue(gm.AddComponent<GameManager>());
+        gm.GetComponent<GameManager>().IconPlayer = Placeholder("Avatar");
+        Engine.Set(gm.GetComponent<GameManager>(), "_chapters", new[] { new GameManager.Chapter(5, "Level0", "Screensaver0"),
+            new GameManager.Chapter(10, "Level1", "Screensaver1"), new GameManager.Chapter(15, "Level2", "Screensaver2") });
         gm.SetActive(true);
         Camera();
 
@@ -252,6 +272,15 @@ public static class Scenes
         Engine.Set(menu, "ChapterNameLanguage", Ui<Text>("ChapterName", t));
         Engine.Set(menu, "ChapterDiscrirtionLanguage", Ui<Text>("ChapterDiscription", t));
         Engine.Set(menu, "PassedPatch", "Path");
+        var path = Ui<Language>("PathWord", t);
+        path.Key = "Path";
+        ((UnityEvent<string>)Engine.Get(path, "languageText")).AddListener(menu.LanguagePassedPatch);
+
+        var music = Child("Music", t);
+        Engine.Set(music.AddComponent<AudioSpeakers>(), "audioSource", Audio("Radio", music.transform, 4));
+        Engine.Set(music.GetComponent<AudioSpeakers>(), "audioClips", new[] { Clip("Menu Theme 1", 4), Clip("Menu Theme 2", 5), Clip("Menu Theme 3", 6) });
+        Engine.Set(music.GetComponent<AudioSpeakers>(), "RandomClip", false);
+        Engine.Set(Child("Snow", t).AddComponent<SeasonAtive>(), "season", Season.Winter);
 
         Store(menu, t);
         Leaderboard(t);
@@ -290,8 +319,8 @@ public static class Scenes
         return menu;
     }
 
-    /// <summary>The screensaver: its video, then the chapter's first level.</summary>
-    public static void Screensaver()
+    /// <summary>A chapter's screensaver: its video, then the chapter's level scene.</summary>
+    public static void Screensaver(string level)
     {
         Camera();
         var canvas = Canvas();
@@ -302,12 +331,12 @@ public static class Scenes
         Engine.Set(manager, "videoPlayer", go.AddComponent<VideoPlayer>());
         Engine.Set(manager, "audioSource", Audio("Sound", go.transform, 3));
         var next = new UnityEvent();
-        next.AddListener(() => manager.ScaneButton("Level0"));
+        next.AddListener(() => manager.ScaneButton(level));
         Engine.Set(manager, "Next", next);
         canvas.SetActive(true);
     }
 
-    public static GameObject Enemies(string name, int health, int count, GameObject shot)
+    public static GameObject Enemies(string name, int health, int count, GameObject shot, GameObject explosion)
     {
         var e = Prefab(name);
         e.tag = "Enemy";
@@ -320,6 +349,7 @@ public static class Scenes
         Engine.Set(hp, "_health", health);
         hp.Count = count;
         Engine.Set(hp, "time", 0.5f);
+        Engine.Set(hp, "prefab", explosion);
         Engine.Set(hp, "sprite", e.AddComponent<SpriteRenderer>());
         var enemy = e.AddComponent<Enemy>();
         Engine.Set(enemy, "collider", e.GetComponent<BoxCollider2D>());
@@ -379,8 +409,13 @@ public static class Scenes
 
         var shot = Projectile("Shot", 10, 300);
         var enemyShot = Projectile("EnemyShot", 5, 150, EnemyShot);
-        var enemy = Enemies("Enemy", 20, 20, enemyShot);
-        var boss = Enemies("Boss", 200, 150, enemyShot);
+        var explosion = Effect("Explosion", 1f);
+        Engine.Set(explosion.AddComponent<AudioEvent>(), "audioSource", explosion.AddComponent<AudioSource>());
+        explosion.GetComponent<AudioSource>().clip = Clip("Explosion", 1f);
+        Engine.Set(explosion.GetComponent<AudioEvent>(), "MaxCount", 2);
+        var enemy = Enemies("Enemy", 20, 20, enemyShot, explosion);
+        var boss = Enemies("Boss", 200, 150, enemyShot, explosion);
+        Engine.Set(boss.GetComponent<Enemy>(), "FlyDeath", true);
         var heal = PickupPrefab<AddHealth>("Heal");
         Engine.Set(heal.GetComponent<AddHealth>(), "health", 30);
         var score = PickupPrefab<AddScore>("Coins");
@@ -433,6 +468,7 @@ public static class Scenes
         Engine.Set(manager, "audioSourceMassager2", Audio("Speaker", spawn.transform, 2));
         foreach (var name in new[] { "audioClipEnemy", "audioClipVictory", "audioClipDefeat" }) Engine.Set(manager, name, AudioClip.Create(name, 88200, 1, 44100, false));
         Engine.Set(manager, "Cooldown", 3f);
+        Engine.Set(manager, "ResetTime", 1.5f);
         Engine.Set(manager, "imageText", Ui<Image>("Series", t));
         var badges = new Sprite[5];
         for (int i = 0; i < 5; i++) badges[i] = Placeholder("Series " + (i + 1));
@@ -442,10 +478,11 @@ public static class Scenes
         var settings = new object[levels];
         for (int i = 0; i < levels; i++)
         {
-            // Each level has one wave more than the one before; its last wave is the boss.
+            // Every third level has one wave more; the last wave is the boss, except in the second
+            // level, whose last wave is a plain one.
             var waves = new object[2 + i / 3];
             for (int w = 0; w < waves.Length; w++)
-                waves[w] = w < waves.Length - 1
+                waves[w] = w < waves.Length - 1 || i == 1
                     ? Nested(typeof(SpawnManager), "WaveSettings", "PrefabEnemis", new[] { enemy }, "NumberEnemiesWave", 3 + w, "Cooldown", 1f)
                     : Nested(typeof(SpawnManager), "WaveSettings", "PrefabEnemis", new[] { enemy }, "PrefabBoss", boss, "NumberEnemiesWave", 1, "Cooldown", 1f);
             settings[i] = Nested(typeof(SpawnManager), "LevelSettings", "waveSettings", ArrayOf(typeof(SpawnManager), "WaveSettings", waves),
@@ -477,12 +514,23 @@ public static class Scenes
         Engine.Set(hero, "head", Ui<Image>("Head", t));
         Engine.Set(hero, "spritesHead", new[] { Placeholder("Head 0"), Placeholder("Head 1"), Placeholder("Head 2") });
         Engine.Set(hero, "spritesHeadAttack", new[] { Placeholder("Attack 0"), Placeholder("Attack 1"), Placeholder("Attack 2") });
+        var contact = player.AddComponent<AudioSource>();
+        contact.clip = Clip("Contact", 0.3f);
+        ((UnityEvent<Collider2D>)Engine.Get(player.AddComponent<Events>(), "OnTriggerEnter")).AddListener(c => contact.Play());
         var bonuses = player.AddComponent<BonusManager>();
         Engine.Set(bonuses, "uiBonuses", Ui<RectTransform>("Bonuses", t));
         Engine.Set(bonuses, "player", hero);
         Engine.Set(bonuses, "bonusesImage", new[] { Ui<Image>("Bonus 1", t), Ui<Image>("Bonus 2", t), Ui<Image>("Bonus 3", t), Ui<Image>("Bonus 4", t) });
 
+        var background = Obj("Background");
+        var layers = new object[3];
+        for (int i = 0; i < layers.Length; i++)
+            layers[i] = Nested(typeof(Platformer.Parallax), "Layer", "tile", Child("Layer " + i, background.transform).transform, "Distance", 2f * (i + 1), "Scale", 270f);
+        Engine.Set(background.AddComponent<Platformer.Parallax>(), "_layers", ArrayOf(typeof(Platformer.Parallax), "Layer", layers));
+        Engine.Set(background.GetComponent<Platformer.Parallax>(), "speed", 10f);
+
         canvas.SetActive(true);
+        background.SetActive(true);
         player.SetActive(true);
         spawn.SetActive(true);
     }

@@ -204,7 +204,9 @@ namespace UnityEngine
             var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
             request = client.GetStringAsync(url);
         }
-        public override bool keepWaiting { get { return !request.IsCompleted; } }
+        // A real request answers within a few frames; the frame loop runs far faster, so the wait
+        // holds the frame until the answer or the client's timeout.
+        public override bool keepWaiting { get { request.ContinueWith(t => { }).Wait(); return false; } }
         public string text { get { return request.IsCompletedSuccessfully ? request.Result : string.Empty; } }
         public void Dispose() { }
     }

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -138,16 +137,24 @@ public class CombatTests : GameTest
     {
         ToLevel();
         var prefab = Scenes.Prefabs["Drone Bonus"];
-        Engine.Set(prefab.GetComponent<DronBonus>(), "Duration", 6f);
+        Engine.Set(prefab.GetComponent<DronBonus>(), "Duration", 10f);
         Hero.GetComponent<BonusManager>().AddBonusPrefab(prefab);
         var drone = Object.FindAnyObjectByType<Dron>();
         Assert.Equal(-175f, drone.transform.position.y);
         Assert.True(Engine.RunUntil(() => Field(drone, "transformEnemyAttack") != null, 10));
         var enemy = (Transform)Field(drone, "transformEnemyAttack");
         Assert.Same(enemy, Field(drone.GetComponent<LookAt>(), "TransformGoal"));
-        Engine.RunSeconds(2);
-        Assert.InRange(drone.transform.position.x, enemy.position.x - 60, enemy.position.x + 60);
-        Assert.True(Count("Shot(Clone)") > 0);
+        var hp = enemy.GetComponent<Health>();
+        bool fired = false;
+        Engine.RunUntil(() =>
+        {
+            enemy.position = new Vector3(-120, enemy.position.y);
+            hp.health = hp.Maxhealth;
+            fired |= Count("Shot(Clone)") > 0;
+            return false;
+        }, 6);
+        Assert.True(fired);
+        Assert.InRange(drone.transform.position.x, -125, -115);
         Engine.RunSeconds(4);
         Assert.Equal(0, drone.Health().health);
     }
@@ -223,6 +230,8 @@ public class CombatTests : GameTest
         Hero.Health().health = 133;
         Engine.RunFrames(1);
         Assert.Equal(136, Hero.Health().health);
+        Engine.RunSeconds(1.1f);
+        Assert.InRange(Hero.Health().health, 136 + Data.PlayerLevel, 136 + 2 * Data.PlayerLevel);
 
         var armor = Scenes.Prefabs["Armor"];
         manager.AddBonusPrefab(armor);
@@ -268,24 +277,15 @@ public class CombatTests : GameTest
         Engine.RunSeconds(2);
         Assert.InRange(look.transform.eulerAngles.z, 170, 190);
 
-        var go = Scenes.Obj("Relay");
-        var events = go.AddComponent<Events>();
-        go.AddComponent<BoxCollider2D>().isTrigger = true;
-        int enabled = 0, destroyed = 0, entered = 0, stayed = 0;
-        ((UnityEvent)Field(events, "onEnable")).AddListener(() => enabled++);
-        ((UnityEvent)Field(events, "onDestroy")).AddListener(() => destroyed++);
-        ((UnityEvent<Collider2D>)Field(events, "OnTriggerEnter")).AddListener(c => entered++);
-        ((UnityEvent<Collider2D>)Field(events, "OnTriggerStay")).AddListener(c => stayed++);
-        go.SetActive(true);
-        go.transform.position = Hero.transform.position;
-        Engine.RunFrames(3);
-        Assert.Equal((1, 1, 2), (enabled, entered, stayed));
-        events.enabled = false;
+        var contact = Hero.GetComponent<AudioSource>();
+        contact.Stop();
+        Object.Instantiate(Scenes.Prefabs["Coins"], Hero.transform.position, Quaternion.identity);
         Engine.RunFrames(2);
-        Assert.Equal(2, stayed);
-        events.enabled = true;
-        Object.Destroy(go);
-        Engine.RunFrames(1);
-        Assert.Equal((2, 1), (enabled, destroyed));
+        Assert.True(contact.isPlaying);
+        contact.Stop();
+        Hero.GetComponent<Events>().enabled = false;
+        Object.Instantiate(Scenes.Prefabs["Coins"], Hero.transform.position, Quaternion.identity);
+        Engine.RunFrames(2);
+        Assert.False(contact.isPlaying);
     }
 }

@@ -1,6 +1,5 @@
 using SmartLocalization;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
@@ -10,27 +9,19 @@ public class LanguageTests : GameTest
     public void TextsFollowTheLanguageChosenInTheMenu()
     {
         StartToMenu();
-        var go = Scenes.Obj("Label");
-        var text = go.AddComponent<Text>();
-        var language = go.AddComponent<Language>();
-        language.Before = "[";
-        language.Key = "Kills";
-        language.After = "]";
-        ((UnityEvent<string>)Engine.Get(language, "languageText")).AddListener(s => text.text = s);
-        go.SetActive(true);
-        Assert.Equal("[Kills]", text.text);
-
         var menu = Find<UIMenu>();
+        var text = (Text)Engine.Get(menu, "LevelText");
+        Assert.Equal("Path 0/5", text.text);
         menu.Language(1);
-        Assert.Equal("[Убийства]", text.text);
+        Assert.Equal("Путь 0/5", text.text);
         Assert.Equal("Глава 1 - \"Побег\"", ((Text)Engine.Get(menu, "ChapterNameLanguage")).text);
         menu.Language(2);
-        Assert.Equal(("es", "[Bajas]"), (Data.LanguageName, text.text));
+        Assert.Equal(("es", "Camino 0/5"), (Data.LanguageName, text.text));
 
-        Object.Destroy(go);
+        Object.Destroy(Find<Language>().gameObject);
         Engine.RunFrames(1);
         menu.Language(0);
-        Assert.Equal("[Bajas]", text.text);
+        Assert.Equal("Camino 0/5", text.text);
         Assert.Equal("Kills", LanguageManager.Instance.GetTextValue("Kills"));
     }
 

@@ -34,7 +34,12 @@ public class LevelTests : GameTest
         var waves = new List<int>();
         var finished = new List<int>();
         ((UnityEvent<int, int>)Field(Spawn, "NextLevel")).AddListener((l, w) => waves.Add(w));
-        ((UnityEvent<int, int>)Field(Spawn, "FiishLevel")).AddListener((l, w) => finished.Add(w));
+        float seconds = 0;
+        ((UnityEvent<int, int>)Field(Spawn, "FiishLevel")).AddListener((l, w) =>
+        {
+            finished.Add(w);
+            seconds = (Data.GameTime - ((GameManager.Data)Field(Spawn, "startdata")).GameTime) * 60;
+        });
         var announced = new HashSet<string>();
         Spawn.Reload();
         Assert.False(GameManager.LoadingLevel());
@@ -46,7 +51,9 @@ public class LevelTests : GameTest
         Assert.Equal(1, Data.activeLevel);
         Assert.Equal(("Victory", "Victory!", "Level:0"), (Get<Image>("UIFinishImage").sprite.name, Get<Text>("UIFinishText").text, Get<Text>("UIExpText").text));
         Assert.True(Engine.RunUntil(() => Get<Text>("UIStats").text.EndsWith("c"), 30));
-        Assert.StartsWith("<color=#E7894EFF>Kills:</color>3  |  <color=#E7894EFF>Damage:</color>", Get<Text>("UIStats").text);
+        var stats = Get<Text>("UIStats").text;
+        Assert.StartsWith("<color=#E7894EFF>Kills:</color>3  |  <color=#E7894EFF>Damage:</color>", stats);
+        Assert.Equal(seconds, float.Parse(stats.Substring(stats.LastIndexOf('>') + 1).TrimEnd('c')), 0.011);
         Assert.Equal(190f / 400f, Get<Image>("UIExp").fillAmount, 3);
         Spawn.Next();
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 3));
@@ -166,5 +173,15 @@ public class LevelTests : GameTest
         ToScene("Screensaver0");
         Press("Fire1");
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Level0", 2.2f));
+    }
+
+    [Fact]
+    public void EachChapterOpensThroughItsOwnScreensaver()
+    {
+        StartToMenu();
+        GameManager.gameManager.ConsoleCode("/DATA/ADD/LEVEL", new[] { "5" });
+        Find<UIMenu>().Play();
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Screensaver1", 3));
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Level1", 6));
     }
 }

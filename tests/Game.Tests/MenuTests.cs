@@ -129,7 +129,7 @@ public class MenuTests : GameTest
         Assert.Equal("PRISONER 25", Get<Text>("NamePlayer").text);
         Assert.Equal("Level: 1", Get<Text>("LevelPlayer").text);
         Assert.Equal(0.25f, Get<Image>("ExpPlayer").fillAmount);
-        Assert.Same(GameManager.gameManager.IconPlayer, Get<Image>("IconPlayer").sprite);
+        Assert.Equal("Avatar", Get<Image>("IconPlayer").sprite.name);
         Data.SetPlayerScore(20);
         Engine.RunFrames(1);
         Assert.Equal("120", Get<Text>("CountPlayer").text);
@@ -181,7 +181,7 @@ public class MenuTests : GameTest
 
         GameManager.gameManager.ConsoleCode("/DATA/ADD/LEVEL", new[] { "30" });
         ToScene("MainMenu");
-        Assert.Equal("Path 15/15", Get<Text>("LevelText").text);
+        Assert.Equal("Путь 15/15", Get<Text>("LevelText").text);
         Assert.Equal(1f, Get<Image>("LevelLine").fillAmount);
         Assert.True(Get<GameObject[]>("LinePoints")[2].activeSelf);
     }

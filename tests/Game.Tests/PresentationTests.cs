@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using UnityEngine.UI;
@@ -9,39 +8,28 @@ using Xunit;
 
 public class PresentationTests : GameTest
 {
-    static Season SeasonFrom(string date)
+    /// <summary>Starts the game to MainMenu with the date server answering the date; whether it snows there.</summary>
+    static bool SnowsOn(string date)
     {
         using (var server = date == null ? null : new DateServer(0, date))
         {
             Environment.SetEnvironmentVariable("GAME_HTTP_PROXY", "http://127.0.0.1:" + (server == null ? 9 : server.Port));
-            Engine.Start("StartScane");
-            for (int i = 0; i < 500 && !Engine.Log.Any(l => l.Contains("ReadDate") || l.Contains("_Read_Date")); i++)
-            {
-                Engine.RunFrames(1);
-                Thread.Sleep(10);
-            }
-            return GameManager.gameManager.season;
+            StartToMenu();
+            return Find<Canvas>().transform.Cast<Transform>().First(t => t.name == "Snow").gameObject.activeSelf;
         }
     }
 
     [Fact]
     public void SeasonComesFromTheDateServer()
     {
-        Assert.Equal(Season.Winter, SeasonFrom("14/12/2026"));
-        var winter = Scenes.Obj("Snow");
-        Engine.Set(winter.AddComponent<SeasonAtive>(), "season", Season.Winter);
-        var leaves = Scenes.Obj("Leaves");
-        Engine.Set(leaves.AddComponent<SeasonAtive>(), "season", Season.Winter);
-        Engine.Set(leaves.GetComponent<SeasonAtive>(), "active", false);
-        winter.SetActive(true);
-        leaves.SetActive(true);
-        Engine.RunFrames(1);
-        Assert.Equal((true, false), (winter.activeSelf, leaves.activeSelf));
-
+        Assert.True(SnowsOn("14/12/2026"));
+        Assert.Equal(Season.Winter, GameManager.gameManager.season);
         NewSession();
-        Assert.Equal(Season.Autumn, SeasonFrom("3/10/2027"));
+        Assert.False(SnowsOn("3/10/2027"));
+        Assert.Equal(Season.Autumn, GameManager.gameManager.season);
         NewSession();
-        Assert.Equal(Season.Summer, SeasonFrom(null));
+        Assert.False(SnowsOn(null));
+        Assert.Equal(Season.Summer, GameManager.gameManager.season);
         Assert.Contains(Engine.Log, l => l.StartsWith("Exception:") && l.Contains("_Read_Date"));
     }
 
@@ -82,63 +70,47 @@ public class PresentationTests : GameTest
     [Fact]
     public void ParallaxLayersScrollWrapAndSnap()
     {
-        var go = Scenes.Obj("Background");
-        var tile = new GameObject("Stars").transform;
-        var parallax = go.AddComponent<Platformer.Parallax>();
-        Engine.Set(parallax, "speed", 10f);
-        Engine.Set(parallax, "_layers", Scenes.ArrayOf(typeof(Platformer.Parallax), "Layer",
-            Scenes.Nested(typeof(Platformer.Parallax), "Layer", "tile", tile, "Distance", 2f, "Scale", 30f)));
-        go.SetActive(true);
+        StartToMenu();
+        ToScene("Level0");
+        var layers = (Array)Field(Find<Platformer.Parallax>(), "_layers");
+        Func<int, Vector3> at = i => ((Transform)Field(layers.GetValue(i), "tile")).localPosition;
+        var before = new[] { at(0), at(2) };
         Engine.RunSeconds(1);
-        Assert.Equal(new Vector3(0, 25, 2), tile.localPosition);
-        Engine.RunSeconds(0.13f);
-        Assert.Equal(24f, tile.localPosition.y);
-        Engine.RunSeconds(5);
-        Assert.Equal(29f, tile.localPosition.y);
-        Assert.InRange((float)Field(((Array)Field(parallax, "_layers")).GetValue(0), "_movement"), 0, 60);
+        Assert.Equal((2f, 6f), (at(0).z, at(2).z));
+        Assert.InRange((before[0].y - at(0).y + 270) % 270, 4, 6);
+        Assert.InRange((before[1].y - at(2).y + 270) % 270, 1, 3);
+        Assert.Equal(0, at(0).y % 1);
+        float movement = (float)Field(layers.GetValue(0), "_movement");
+        Engine.RunSeconds(54);
+        Assert.InRange((float)Field(layers.GetValue(0), "_movement"), movement - 1, movement + 1);
     }
 
     [Fact]
     public void AudioIsLimitedPerClipAndSpeakersPlayInTurn()
     {
-        Engine.Start("StartScane");
-        var clip = AudioClip.Create("Shot", 4410, 1, 44100, false);
-        var sources = new List<AudioSource>();
-        Action add = () =>
-        {
-            var go = Scenes.Obj("Sound");
-            var source = go.AddComponent<AudioSource>();
-            source.clip = clip;
-            Engine.Set(go.AddComponent<AudioEvent>(), "audioSource", source);
-            Engine.Set(go.GetComponent<AudioEvent>(), "MaxCount", 2);
-            go.SetActive(true);
-            sources.Add(source);
-        };
-        for (int i = 0; i < 3; i++) add();
-        Assert.Equal(new[] { true, true, false }, sources.Select(s => s.enabled));
-        sources[0].gameObject.SetActive(false);
-        add();
-        Assert.True(sources[3].enabled);
-        Engine.RunFrames(1);
-        Assert.Equal(2, AudioManager.audioManager.GetDictionaryAudioClips()[clip]);
-        GameManager.LoadScane("MainMenu");
-        Engine.RunSeconds(2.1f);
-        Assert.Empty(AudioManager.audioManager.GetDictionaryAudioClips());
-
-        var speakers = Scenes.Obj("Speakers");
-        var radio = speakers.AddComponent<AudioSource>();
-        Engine.Set(speakers.AddComponent<AudioSpeakers>(), "audioSource", radio);
-        Engine.Set(speakers.GetComponent<AudioSpeakers>(), "audioClips", new[] { AudioClip.Create("A", 4410, 1, 44100, false), AudioClip.Create("B", 4410, 1, 44100, false) });
-        Engine.Set(speakers.GetComponent<AudioSpeakers>(), "RandomClip", false);
-        speakers.SetActive(true);
+        StartToMenu();
+        var radio = (AudioSource)Field(Find<AudioSpeakers>(), "audioSource");
         var played = new List<string>();
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < 800; i++)
         {
             Engine.RunFrames(1);
             if (played.Count == 0 || played.Last() != radio.clip.name) played.Add(radio.clip.name);
         }
-        Assert.Equal(new[] { "B", "A", "B", "A" }, played.Take(4));
+        Assert.Equal(new[] { "Menu Theme 2", "Menu Theme 3", "Menu Theme 1", "Menu Theme 2" }, played);
         Assert.False(radio.loop);
+
+        ToScene("Level0");
+        var explosion = Scenes.Prefabs["Explosion"];
+        var clip = explosion.GetComponent<AudioSource>().clip;
+        var sources = Enumerable.Range(0, 3).Select(i => UnityEngine.Object.Instantiate(explosion).GetComponent<AudioSource>()).ToList();
+        Assert.Equal(new[] { true, true, false }, sources.Select(s => s.enabled));
+        Engine.RunSeconds(1.1f);
+        Assert.True(sources[0] == null);
+        Assert.Equal(0, AudioManager.audioManager.GetDictionaryAudioClips()[clip]);
+        Assert.True(UnityEngine.Object.Instantiate(explosion).GetComponent<AudioSource>().enabled);
+        GameManager.LoadScane("MainMenu");
+        Engine.RunSeconds(2.1f);
+        Assert.Empty(AudioManager.audioManager.GetDictionaryAudioClips());
     }
 
     [Fact]

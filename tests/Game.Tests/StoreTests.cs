@@ -32,6 +32,7 @@ public class StoreTests : GameTest
         Slot("Blaster").ClickButton();
         Assert.Equal("Price:\n<color=white>50$</color>", Get<Text>("ItemPrice").text);
         Assert.Equal("Blaster", Get<Image>("ItemIcon").sprite.name);
+        Assert.Equal(("Blaster", "A steady gun for the central mount."), (Get<Text>("ItemName").text, Get<Text>("ItemDiscrirtion").text));
         menu.BuyRemoveDressedItemButton();
         Assert.True(Get<GameObject>("Buy").activeSelf);
         Assert.Equal(("Blaster", 50), (Data.GetItemsDressedCentral().Key, Data.PlayerScore));
