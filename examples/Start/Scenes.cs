@@ -466,7 +466,7 @@ public static class Scenes
         Engine.Set(manager, "Victory", Placeholder("Victory"));
         Engine.Set(manager, "audioSourceMassager", Audio("Typing", spawn.transform, 0.1f));
         Engine.Set(manager, "audioSourceMassager2", Audio("Speaker", spawn.transform, 2));
-        foreach (var name in new[] { "audioClipEnemy", "audioClipVictory", "audioClipDefeat" }) Engine.Set(manager, name, AudioClip.Create(name, 88200, 1, 44100, false));
+        foreach (var name in new[] { "audioClipEnemy", "audioClipVictory", "audioClipDefeat" }) Engine.Set(manager, name, Clip(name, 2));
         Engine.Set(manager, "Cooldown", 3f);
         Engine.Set(manager, "ResetTime", 1.5f);
         Engine.Set(manager, "imageText", Ui<Image>("Series", t));
@@ -555,7 +555,7 @@ public static class Scenes
         Engine.Set(menu, "ButtonsPanelsImage", tabs);
 
         var click = Child("Click", t).AddComponent<AudioSource>();
-        click.clip = AudioClip.Create("Click", 4410, 1, 44100, false);
+        click.clip = Clip("Click", 0.1f);
         var slots = new List<WeaponStoreUI>();
         for (int i = 0; i < 5; i++)
         {
