@@ -21,9 +21,10 @@ public class ArmorPassive : Bonus
         if (debag > 0)
         {
             health.health += (int)(debag * PassiveArmor / 100);
-            // The baseline moves only after a loss, and it moves to the health after the refund.
+            // After a loss the baseline moves to the health after the refund.
             startHealth = health.health;
         }
+        else startHealth = health.health;
         if (_player.Death())
         {
             Destroy(gameObject);

@@ -13,6 +13,7 @@ public class AudioEvent : MonoBehaviour
 
     void OnDisable()
     {
-        AudioManager.audioManager.DeleteClip(audioSource.clip);
+        if (audioSource.enabled)
+            AudioManager.audioManager.DeleteClip(audioSource.clip);
     }
 }

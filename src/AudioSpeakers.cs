@@ -7,7 +7,7 @@ public class AudioSpeakers : MonoBehaviour
 {
     [SerializeField] AudioSource audioSource;
     [SerializeField] AudioClip[] audioClips;
-    int indexClip;
+    int indexClip = -1;
     [SerializeField] bool RandomClip = true;
 
     void Start()

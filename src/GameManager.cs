@@ -451,9 +451,8 @@ public partial class GameManager : MonoBehaviour {
     /// </summary>
     IEnumerator IconPlayerSteam()
     {
-        // The negative height in the sprite rect is meant to flip Steam's top-down rows. It
-        // assumes a 184-pixel large avatar.
-        Rect rect = new Rect(0, 0, 184, -184);
+        // The sprite rect assumes a 184-pixel large avatar.
+        Rect rect = new Rect(0, 0, 184, 184);
         Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         int avatarInt = SteamFriends.GetLargeFriendAvatar(SteamUser.GetSteamID());

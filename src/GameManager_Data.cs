@@ -639,7 +639,7 @@ public partial class GameManager : MonoBehaviour
                 Debug.Log("//СОХРАНЕНИЕ НАСТРОЕК...");
 
                 FullScreen = Screen.fullScreen;
-                OldScreenResolutions = new Vector2Int(Screen.currentResolution.width, Screen.currentResolution.height);
+                OldScreenResolutions = new Vector2Int(Screen.width, Screen.height);
                 Debug.Log("//ЗАПИСЬ...");
                 FileStream fstream;
                 // File.Create truncates an existing file, so a failure during serialization can

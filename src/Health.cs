@@ -104,6 +104,7 @@ public class Health : MonoBehaviour
         else if (hero == heroes.Player)
         {
             Maxhealth = GameManager.gameManager.data.PlayerHealth;
+            _health = Maxhealth;
             health = Maxhealth;
         }
     }

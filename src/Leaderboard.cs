@@ -134,9 +134,8 @@ public class Leaderboard : MonoBehaviour
             texture.LoadRawTextureData(Image);
             texture.Apply();
 
-            // The negative height flips the image vertically; the size is fixed at 184 regardless
-            // of Width and Height.
-            image.sprite = Sprite.Create(texture, new Rect(0f, 0f, 184f, -184f), new Vector2(0.5f, 0.5f));
+            // The sprite covers the whole avatar, Width by Height.
+            image.sprite = Sprite.Create(texture, new Rect(0f, 0f, Width, Height), new Vector2(0.5f, 0.5f));
         }
         Debug.Log("__2");
     }

@@ -99,8 +99,8 @@ public class PixelPerfectCamera : MonoBehaviour
     public void SetSize()
     {
         // Integer zoom: a 1920 by 1080 screen gives zoom 4 and orthographic size 135. A screen
-        // under 480 wide gives zoom 0 and divides by zero.
-        int Zoom = Screen.width / horizontalUnits;
+        // under 480 wide gets zoom 1.
+        int Zoom = Mathf.Max(1, Screen.width / horizontalUnits);
 
         Camera.orthographicSize = Screen.height / (Libraries.PixelPerfect.GetNearestMultiple(Zoom, 1) * 2);
         screenResolution.x = horizontalUnits;

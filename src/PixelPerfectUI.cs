@@ -10,7 +10,7 @@ public class PixelPerfectUI : MonoBehaviour
     /// Reference resolution follows the pixel-perfect camera so the canvas scales in whole steps
     /// with it.
     /// </summary>
-    void Awake()
+    void OnEnable()
     {
         if (!canvasScaler)
             canvasScaler = GetComponent<CanvasScaler>();

@@ -42,11 +42,12 @@ public class Player : Heroes
 	private void SetPoint()
 	{
 		// Keyboard axes take priority, and the mouse delta is used only when both raw axes are
-		// zero.
-		if (Input.GetAxisRaw("Horizontal") != 0 || Input.GetAxisRaw("Vertical") != 0)
-			point = (Vector2)transform.position + new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
+		// zero. Like the fire buttons, later players read the _1 axes, and only the first the mouse.
+		string axes = indexPlayer == 0 ? string.Empty : "_1";
+		if (Input.GetAxisRaw("Horizontal" + axes) != 0 || Input.GetAxisRaw("Vertical" + axes) != 0)
+			point = (Vector2)transform.position + new Vector2(Input.GetAxisRaw("Horizontal" + axes), Input.GetAxisRaw("Vertical" + axes));
 		else
-			point = (Vector2)transform.position + new Vector2(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y"));
+			point = (Vector2)transform.position + (indexPlayer == 0 ? new Vector2(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y")) : Vector2.zero);
 
 		// The target is at most one unit away, and the SmoothDamp result minus the current
 		// position gives this fixed step's displacement.
@@ -157,7 +158,7 @@ public class Player : Heroes
 					death = true;
 				}
 				transform.localScale = Vector3.Lerp(transform.localScale, Vector3.zero, Time.fixedDeltaTime);
-				transform.eulerAngles = Vector3.Lerp(transform.eulerAngles, new Vector3(45f, -45f, 0f), Time.fixedDeltaTime / 3);
+				transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(45f, -45f, 0f), Time.fixedDeltaTime / 3);
 			}
 		}
 		else

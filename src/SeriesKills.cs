@@ -65,7 +65,7 @@ public class SeriesKills : MonoBehaviour
             }
             // Kills decay by one per ResetTime seconds, e.g. with 0.5 a count of 10 drops to 8
             // after one second.
-            if (numberEnemy > 0 && resetTime >= ResetTime)
+            if (numberKills > 0 && resetTime >= ResetTime)
             {
                 resetTime = 0;
                 numberKills -= 1;

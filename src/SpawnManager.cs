@@ -950,7 +950,7 @@ public class SpawnManager : MonoBehaviour
         {
             // The boss counts as one of the wave's enemies, so a wave whose count is 1 ends after
             // the boss alone.
-            numberEnemiesWave++;
+            if (PrefabBoss) numberEnemiesWave++;
             return PrefabBoss;
         }
         public GameObject GetEnemy()

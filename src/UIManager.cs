@@ -105,7 +105,10 @@ public class UIManager : MonoBehaviour
         if (!uiManager)
             uiManager = this;
         else
+        {
             Destroy(gameObject);
+            return;
+        }
 
         Cursor.lockState = CursorLockMode.Confined;//Ограничиваем курсор окном игры.
 
@@ -134,15 +137,15 @@ public class UIManager : MonoBehaviour
 
 
 
-        // Closing menus fade at two alpha units per fixed step, about half a second at a 0.02
-        // fixed step; RemoveAt without stepping i back skips the following entry until the next
+        // Closing menus fade at two alpha units per second of real time, so half a second even
+        // while paused; RemoveAt without stepping i back skips the following entry until the next
         // frame.
         for (int i = 0; i < CloseMenu.Count; i++)
         {
             if (CloseMenu[i])
             {
                 float a = CloseMenu[i].alpha;
-                a -= Time.fixedDeltaTime * 2f;
+                a -= Time.unscaledDeltaTime * 2f;
                 if (a <= 0)
                 {
                     CloseMenu[i].alpha = 0;
@@ -156,7 +159,7 @@ public class UIManager : MonoBehaviour
         }
         // The opened menu fades in at the same rate until fully opaque.
         if (ActiveMenu && ActiveMenu.alpha < 1)
-            ActiveMenu.alpha += Time.fixedDeltaTime * 2f;
+            ActiveMenu.alpha += Time.unscaledDeltaTime * 2f;
         // Ctrl+Alt+Shift+F1 toggles the hidden stats overlay.
         if (Input.GetKey(KeyCode.LeftControl) && Input.GetKey(KeyCode.LeftAlt) && Input.GetKey(KeyCode.LeftShift) && Input.GetKeyDown(KeyCode.F1))
         {
@@ -250,6 +253,7 @@ public class UIManager : MonoBehaviour
     {
         obj.SetActive(true);
         ActiveMenu = obj.GetComponent<CanvasGroup>();
+        CloseMenu.Remove(ActiveMenu);
         ActiveMenu.blocksRaycasts = true;
     }
 

@@ -249,10 +249,10 @@ public class UIMenu : MonoBehaviour
 
         // Assigning the buffers together with the sliders stops Update from seeing a change and
         // saving the same values straight back.
-        IntensityUI.value = intensityBuffer = GameManager.gameManager.data.GetIntensity();
-        FullScreenUI.isOn = GameManager.gameManager.data.FullScreen;
-        GlitchUI.isOn = GameManager.gameManager.data.EnabledGlitchg;
-        SoundUI.value = soundBuffer = GameManager.gameManager.data.SoundVolume;
+        if (IntensityUI) IntensityUI.value = intensityBuffer = GameManager.gameManager.data.GetIntensity();
+        if (FullScreenUI) FullScreenUI.isOn = GameManager.gameManager.data.FullScreen;
+        if (GlitchUI) GlitchUI.isOn = GameManager.gameManager.data.EnabledGlitchg;
+        if (SoundUI) SoundUI.value = soundBuffer = GameManager.gameManager.data.SoundVolume;
     }
 
     private void Update()
@@ -660,9 +660,8 @@ public class UIMenu : MonoBehaviour
 
         if (GD != null)
         {
-            // The preview is placed under PlayerWeaponsUI. The anchored position is passed as a
-            // world position.
-            ItemsDressedCentralPlayer = Instantiate(GD.UI, PlayerWeaponsUI.anchoredPosition, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
+            // The preview is placed under PlayerWeaponsUI, at its position.
+            ItemsDressedCentralPlayer = Instantiate(GD.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
         }
 
         ItemsDressedCentral.SetData(GD);
@@ -677,7 +676,7 @@ public class UIMenu : MonoBehaviour
 
         if (GD != null)
         {
-            ItemsDressedLateralPlayer = Instantiate(GD.UI, PlayerWeaponsUI.anchoredPosition, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
+            ItemsDressedLateralPlayer = Instantiate(GD.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
         }
 
         ItemsDressedLateral.SetData(GD);
@@ -692,7 +691,7 @@ public class UIMenu : MonoBehaviour
 
         if (GD != null)
         {
-            ItemsDressedExtremePlayer = Instantiate(GD.UI, PlayerWeaponsUI.anchoredPosition, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
+            ItemsDressedExtremePlayer = Instantiate(GD.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
         }
 
         ItemsDressedExtreme.SetData(GD);
@@ -707,7 +706,7 @@ public class UIMenu : MonoBehaviour
 
         if (GD != null)
         {
-            ItemsDressedSkinPlayer = Instantiate(GD.UI, PlayerWeaponsUI.anchoredPosition, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
+            ItemsDressedSkinPlayer = Instantiate(GD.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
         }
 
         /// обновить магазин

@@ -575,7 +575,9 @@ public static class Scenes
             Engine.Set(slot, "_audioSource", click);
             Engine.Set(menu, name, slot);
         }
-        Engine.Set(menu, "PlayerWeaponsUI", Ui<RectTransform>("PlayerWeaponsUI", t));
+        var hangar = Ui<RectTransform>("Hangar", t);
+        hangar.anchoredPosition = new Vector2(120, -30);
+        Engine.Set(menu, "PlayerWeaponsUI", Ui<RectTransform>("PlayerWeaponsUI", hangar));
     }
 
     static void Leaderboard(Transform t)

@@ -86,7 +86,8 @@ namespace UnityEngine
                 return list.ToArray();
             }
         }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = monitor.refreshRate }; } }
+        /// <summary>As in Unity: the full-screen mode, or the desktop's when windowed.</summary>
+        public static Resolution currentResolution { get { return fullScreen ? new Resolution { width = width, height = height, refreshRate = monitor.refreshRate } : monitor; } }
         public static void SetResolution(int w, int h, bool full)
         {
             width = w;

@@ -78,6 +78,14 @@ public class CombatTests : GameTest
         Engine.RunFrames(1);
         Assert.Equal("Head 1", head.sprite.name);
 
+        var second = Object.Instantiate(Hero.gameObject).transform;
+        Input.SetAxis("Horizontal", -1);
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(220f, second.position.x);
+        Input.SetAxis("Horizontal_1", -1);
+        Engine.RunSeconds(0.5f);
+        Assert.True(second.position.x < 220f);
+
         var player = Hero;
         player.Health().health = 0;
         Engine.RunFrames(2);
@@ -224,6 +232,7 @@ public class CombatTests : GameTest
     public void BonusesHoldHealOrRefundAndShowTheirTime()
     {
         ToLevel(1200, "Armor Plating", "Repair Kit");
+        Assert.Equal((140, 0), (Hero.Health().health, Data.NumberOfDamage));
         var manager = Hero.GetComponent<BonusManager>();
         var strip = (RectTransform)Field(manager, "uiBonuses");
         Assert.Equal(32f, strip.sizeDelta.x);
@@ -232,6 +241,12 @@ public class CombatTests : GameTest
         Assert.Equal(136, Hero.Health().health);
         Engine.RunSeconds(1.1f);
         Assert.InRange(Hero.Health().health, 136 + Data.PlayerLevel, 136 + 2 * Data.PlayerLevel);
+        foreach (int value in new[] { 100, 140, 120 })
+        {
+            Hero.Health().health = value;
+            Engine.RunFrames(1);
+        }
+        Assert.InRange(Hero.Health().health, 130, 132);
 
         var armor = Scenes.Prefabs["Armor"];
         manager.AddBonusPrefab(armor);

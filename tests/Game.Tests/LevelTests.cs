@@ -52,9 +52,9 @@ public class LevelTests : GameTest
         Assert.Equal(("Victory", "Victory!", "Level:0"), (Get<Image>("UIFinishImage").sprite.name, Get<Text>("UIFinishText").text, Get<Text>("UIExpText").text));
         Assert.True(Engine.RunUntil(() => Get<Text>("UIStats").text.EndsWith("c"), 30));
         var stats = Get<Text>("UIStats").text;
-        Assert.StartsWith("<color=#E7894EFF>Kills:</color>3  |  <color=#E7894EFF>Damage:</color>", stats);
+        Assert.StartsWith("<color=#E7894EFF>Kills:</color>4  |  <color=#E7894EFF>Damage:</color>", stats);
         Assert.Equal(seconds, float.Parse(stats.Substring(stats.LastIndexOf('>') + 1).TrimEnd('c')), 0.011);
-        Assert.Equal(190f / 400f, Get<Image>("UIExp").fillAmount, 3);
+        Assert.Equal(210f / 400f, Get<Image>("UIExp").fillAmount, 3);
         Spawn.Next();
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 3));
     }

@@ -28,6 +28,11 @@ public class MenuTests : GameTest
         ui.MenuClose(menu);
         Assert.False(group.blocksRaycasts);
         Engine.RunFrames(5);
+        ui.MenuOpen(menu);
+        Engine.RunFrames(10);
+        Assert.Equal(1f, group.alpha, 3);
+        ui.MenuClose(menu);
+        Engine.RunFrames(5);
         Assert.True(menu.activeSelf);
         Engine.RunFrames(25);
         Assert.False(menu.activeSelf);

@@ -65,6 +65,9 @@ public class PresentationTests : GameTest
         Find<UIMenu>().ScreenResolution(1);
         Assert.Equal(272, camera.GetScreenResolution().y);
         Assert.Equal(new Vector2(480, 270), scaler.referenceResolution);
+        Screen.SetResolution(400, 300, false);
+        camera.SetSize();
+        Assert.Equal(150f, camera.GetCamera().orthographicSize);
     }
 
     [Fact]
@@ -96,7 +99,7 @@ public class PresentationTests : GameTest
             Engine.RunFrames(1);
             if (played.Count == 0 || played.Last() != radio.clip.name) played.Add(radio.clip.name);
         }
-        Assert.Equal(new[] { "Menu Theme 2", "Menu Theme 3", "Menu Theme 1", "Menu Theme 2" }, played);
+        Assert.Equal(new[] { "Menu Theme 1", "Menu Theme 2", "Menu Theme 3", "Menu Theme 1" }, played);
         Assert.False(radio.loop);
 
         ToScene("Level0");
@@ -104,6 +107,9 @@ public class PresentationTests : GameTest
         var clip = explosion.GetComponent<AudioSource>().clip;
         var sources = Enumerable.Range(0, 3).Select(i => UnityEngine.Object.Instantiate(explosion).GetComponent<AudioSource>()).ToList();
         Assert.Equal(new[] { true, true, false }, sources.Select(s => s.enabled));
+        UnityEngine.Object.Destroy(sources[2].gameObject);
+        Engine.RunFrames(1);
+        Assert.False(UnityEngine.Object.Instantiate(explosion).GetComponent<AudioSource>().enabled);
         Engine.RunSeconds(1.1f);
         Assert.True(sources[0] == null);
         Assert.Equal(0, AudioManager.audioManager.GetDictionaryAudioClips()[clip]);

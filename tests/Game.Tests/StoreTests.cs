@@ -41,6 +41,7 @@ public class StoreTests : GameTest
         var previews = Get<RectTransform>("PlayerWeaponsUI");
         Engine.RunFrames(1);
         Assert.Equal(new[] { "Blaster UI(Clone)", "Standart UI(Clone)" }, previews.Cast<Transform>().Select(c => c.name).OrderBy(n => n));
+        Assert.All(previews.Cast<Transform>(), c => Assert.Equal(previews.position, c.position));
 
         Data.SetPlayerExperience(1200);
         Data.SetPlayerScore(300);
