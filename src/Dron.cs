@@ -96,7 +96,7 @@ public class Dron : Heroes
                 }
                 // The SmoothDamp result minus the current position is this step's displacement. It
                 // is multiplied by speed below.
-                velocity = Vector2.SmoothDamp(transform.position, point, ref curVelocityMov, 1, speed * 1f, Time.fixedDeltaTime) - (Vector2)transform.position;
+                velocity = Vector2.SmoothDamp(transform.position, point, ref curVelocityMov, 1, speed, Time.fixedDeltaTime) - (Vector2)transform.position;
                 // The target is kept until its object is destroyed. Unity's null check then sends
                 // the drone back to wandering.
                 GameObject randomEnemy = SpawnManager.spawnManager.GetRandomEnemy();
@@ -124,7 +124,7 @@ public class Dron : Heroes
                 {
                     y = transform.position.y;
                 }
-                velocity = Vector2.SmoothDamp(transform.position, new Vector2(transformEnemyAttack.position.x + disVelX, y), ref curVelocityMov, 1, speed * 1f, Time.fixedDeltaTime) - (Vector2)transform.position;
+                velocity = Vector2.SmoothDamp(transform.position, new Vector2(transformEnemyAttack.position.x + disVelX, y), ref curVelocityMov, 1, speed, Time.fixedDeltaTime) - (Vector2)transform.position;
             }
             // The move passes through the pixel-snapping helper, with distanceBuffer kept between
             // frames.

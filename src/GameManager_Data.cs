@@ -81,7 +81,7 @@ public partial class GameManager : MonoBehaviour
             Vector2Int res = new Vector2Int(oldres.width, oldres.height);
 
             List<Vector2Int> rllist = new List<Vector2Int>();
-            Vector2Int rl = new Vector2Int(480, Mathf.RoundToInt(480 * ((float)res.y/(float)res.x)));
+            Vector2Int rl = new Vector2Int(PixelPerfectCamera.horizontalUnits, Mathf.RoundToInt(PixelPerfectCamera.horizontalUnits * ((float)res.y / res.x)));
 
             Vector2Int ScreenResolution = rl;
             int index = -1;
@@ -94,7 +94,6 @@ public partial class GameManager : MonoBehaviour
                 }
                 ScreenResolution = new Vector2Int(rl.x * i, rl.y * i);
             }
-            _ScreenResolutions = new Vector2Int[rllist.Count];
             _ScreenResolutions = rllist.ToArray();
             SetScreenResolution(index == -1 ? _ScreenResolutions.Length - 1 : index);
         }
@@ -982,7 +981,7 @@ public partial class GameManager : MonoBehaviour
                             {
                                 Item dress = item.Clone();
                                 dress.Storage = Item.TypePurchase.NotDressed;
-                                _itemsStoreWeapons.Add(dress.Clone());
+                                _itemsStoreWeapons.Add(dress);
                             }
                             break;
                         case Item.TypeItem.Lateral:
@@ -994,7 +993,7 @@ public partial class GameManager : MonoBehaviour
                             {
                                 Item dress = item.Clone();
                                 dress.Storage = Item.TypePurchase.NotDressed;
-                                _itemsStoreWeapons.Add(dress.Clone());
+                                _itemsStoreWeapons.Add(dress);
                             }
                             break;
                         case Item.TypeItem.Extreme:
@@ -1006,7 +1005,7 @@ public partial class GameManager : MonoBehaviour
                             {
                                 Item dress = item.Clone();
                                 dress.Storage = Item.TypePurchase.NotDressed;
-                                _itemsStoreWeapons.Add(dress.Clone());
+                                _itemsStoreWeapons.Add(dress);
                             }
                             break;
                         default:
@@ -1046,7 +1045,7 @@ public partial class GameManager : MonoBehaviour
                     {
                         Item dress = item.Clone();
                         dress.Storage = Item.TypePurchase.NotDressed;
-                        _itemsStoreSkins.Add(dress.Clone());
+                        _itemsStoreSkins.Add(dress);
                     }
 
                 }

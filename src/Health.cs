@@ -83,7 +83,7 @@ public class Health : MonoBehaviour
                 }
                 if (lineHealth)
                 {
-                    lineHealth.fillAmount = (float)_health / (float)_maxhealth;
+                    lineHealth.fillAmount = (float)_health / _maxhealth;
                 }
             }
         }
@@ -97,7 +97,7 @@ public class Health : MonoBehaviour
             {
                 // Enemy max health grows by 20 times the spawn gain, rounded: a gain of 1.5 adds
                 // 30. Without a spawn manager health stays at its serialized value.
-                Maxhealth += Mathf.RoundToInt((float)20 * SpawnManager.spawnManager.Gain());
+                Maxhealth += Mathf.RoundToInt(20 * SpawnManager.spawnManager.Gain());
                 health = Maxhealth;
             }
         }

@@ -95,7 +95,7 @@ public class Leaderboard : MonoBehaviour
                 {
                     GameObject ob = Instantiate(waeponUIInventoryPrefabObj, RectTransformInventoryContent.anchoredPosition, RectTransformInventoryContent.localRotation, RectTransformInventoryContent);
                     LeaderboardUI lui = ob.GetComponent<LeaderboardUI>();
-                    waeponUIInventory.Add(ob.GetComponent<LeaderboardUI>());
+                    waeponUIInventory.Add(lui);
                     Debug.Log("__0");
                     lui.SetData(i, ListEntriesLeaderboard[i]);
                     avatarInt = SteamFriends.GetLargeFriendAvatar(ListEntriesLeaderboard[i].m_steamIDUser);

@@ -104,10 +104,10 @@ public class PixelPerfectCamera : MonoBehaviour
 
         Camera.orthographicSize = Screen.height / (Libraries.PixelPerfect.GetNearestMultiple(Zoom, 1) * 2);
         screenResolution.x = horizontalUnits;
-        float i = (float)Camera.pixelHeight / (float)Camera.pixelWidth;
+        float i = (float)Camera.pixelHeight / Camera.pixelWidth;
 
         // Height follows the aspect ratio and is made even: 480 at 16:9 gives 270, then 270.
-        int j = Mathf.RoundToInt((float)screenResolution.x * i);
+        int j = Mathf.RoundToInt(screenResolution.x * i);
         screenResolution.y = (j % 2 == 0) ? j : j + 1;
     }
 

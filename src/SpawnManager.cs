@@ -7,12 +7,7 @@ using UnityEngine.Events;
 public class SpawnManager : MonoBehaviour
 {
     [System.Serializable]
-    class EventLevel : UnityEvent<int, int>
-    {
-        public EventLevel()
-        {
-        }
-    }
+    class EventLevel : UnityEvent<int, int> { }
     [SerializeField]
     [Header("EventSystem")]
     UIMenu uIMenu;
@@ -238,8 +233,7 @@ public class SpawnManager : MonoBehaviour
             {
                 if (OpenWorld == false)
                 {
-                    GameObject g = null;
-                    g = _levelSettings.SpawnBonus();
+                    GameObject g = _levelSettings.SpawnBonus();
                     if (g) Instantiate(g, randomPos(), transform.rotation);
                     g = _levelSettings.SpawnGarbage();
                     if (g) Instantiate(g, randomPos(), transform.rotation);
@@ -278,8 +272,7 @@ public class SpawnManager : MonoBehaviour
                     // while that cap is reached.
                     if (Enemy.Count < 20)
                     {
-                        GameObject g = null;
-                        g = levelOpenWorldSetting.SpawnBonus();
+                        GameObject g = levelOpenWorldSetting.SpawnBonus();
                         if (g) Instantiate(g, randomPos(), transform.rotation);
                         g = levelOpenWorldSetting.SpawnGarbage();
                         if (g) Instantiate(g, randomPos(), transform.rotation);
@@ -360,13 +353,13 @@ public class SpawnManager : MonoBehaviour
             // when the value dropped, for example after a level-up reset.
             if (startdata.PlayerExperience < data.PlayerExperience)
             {
-                UIExpLast.fillAmount = (float)startdata.PlayerExperience / (float)startdata.NextPlayerExperience;
+                UIExpLast.fillAmount = (float)startdata.PlayerExperience / startdata.NextPlayerExperience;
             }
             else
             {
                 UIExpLast.fillAmount = 0;
             }
-            UIExp.fillAmount = (float)data.PlayerExperience / (float)data.NextPlayerExperience;
+            UIExp.fillAmount = (float)data.PlayerExperience / data.NextPlayerExperience;
             // After the game is finished the totals are shown rather than the gain from this
             // level.
             if (!GameManager.gameManager.data.FinishGame())

@@ -17,7 +17,7 @@ public class UIManager : MonoBehaviour
     /// </summary>
     public bool ActiveMouse()
     {
-        return _timePauseMouse < TimePauseMouse ? true : false;
+        return _timePauseMouse < TimePauseMouse;
     }
 
     [SerializeField] GameObject CursorUI;

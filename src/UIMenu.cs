@@ -346,7 +346,7 @@ public class UIMenu : MonoBehaviour
             if (LevelLine)
             {
                 // Fraction of the chapter done. For example, level 3 of 10 fills the line to 0.3.
-                LevelLine.fillAmount = (float)GameManager.gameManager.data.activeLevel / (float)_Chapters.MaxLevels;
+                LevelLine.fillAmount = (float)GameManager.gameManager.data.activeLevel / _Chapters.MaxLevels;
             }
 
             if (LevelText)
@@ -362,7 +362,7 @@ public class UIMenu : MonoBehaviour
             if (LevelLine)
             {
                 // A finished game always shows a full line and "max/max".
-                LevelLine.fillAmount = (float)_Chapters.MaxLevels / (float)_Chapters.MaxLevels;
+                LevelLine.fillAmount = (float)_Chapters.MaxLevels / _Chapters.MaxLevels;
             }
 
             if (LevelText)
@@ -396,7 +396,7 @@ public class UIMenu : MonoBehaviour
         if (ExpPlayer)
         {
             // A zero NextPlayerExperience would give a non-finite fill amount.
-            ExpPlayer.fillAmount = (float)GameManager.gameManager.data.PlayerExperience / (float)GameManager.gameManager.data.NextPlayerExperience;
+            ExpPlayer.fillAmount = (float)GameManager.gameManager.data.PlayerExperience / GameManager.gameManager.data.NextPlayerExperience;
         }
     }
     #endregion
@@ -426,7 +426,7 @@ public class UIMenu : MonoBehaviour
 
         if (IntensityUI)
         {
-            IntensityUI.value = (float)GameManager.gameManager.data.Intensity;
+            IntensityUI.value = GameManager.gameManager.data.Intensity;
         }
 
         if (LanguageUI)
