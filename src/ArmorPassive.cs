@@ -17,10 +17,10 @@ public class ArmorPassive : Bonus
     public override void UpdateBonus()
     {
         // Refunds PassiveArmor percent of each loss, truncated: losing 7 at 50 gives back 3.
-        float debag = startHealth - health.health;
-        if (debag > 0)
+        float loss = startHealth - health.health;
+        if (loss > 0)
         {
-            health.health += (int)(debag * PassiveArmor / 100);
+            health.health += (int)(loss * PassiveArmor / 100);
             // After a loss the baseline moves to the health after the refund.
             startHealth = health.health;
         }

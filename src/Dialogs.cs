@@ -13,9 +13,9 @@ public class Dialogs : MonoBehaviour
     [SerializeField] DialogPanel[] panels;
     [SerializeField] ArrayDialog[] LevelsDialogs;
     [SerializeField] AudioSource audioSource;
-    ArrayDialog currrentArrayDialog;
-    Dialog currrentDialog;
-    DialogPanel currrentPanel;
+    ArrayDialog currentArrayDialog;
+    Dialog currentDialog;
+    DialogPanel currentPanel;
     bool dialogActive;
 
     /// <summary>
@@ -67,24 +67,24 @@ public class Dialogs : MonoBehaviour
     {
         // The level's dialog set is chosen on the first call only, and later calls reuse it. An
         // out-of-range level on the first call does nothing.
-        if (currrentArrayDialog == null)
+        if (currentArrayDialog == null)
         {
             if (level >= 0 && level < LevelsDialogs.Length)
             {
-                currrentArrayDialog = LevelsDialogs[level];
+                currentArrayDialog = LevelsDialogs[level];
             }
             else
             {
                 return;
             }
         }
-        for (int i = 0; i < currrentArrayDialog.dialogs.Length; i++)
+        for (int i = 0; i < currentArrayDialog.dialogs.Length; i++)
         {
             // The first dialog whose NumberWave matches index is started. If none matches, nothing
             // happens.
-            if (index == currrentArrayDialog.dialogs[i].NumberWave)
+            if (index == currentArrayDialog.dialogs[i].NumberWave)
             {
-                currrentDialog = currrentArrayDialog.dialogs[i];
+                currentDialog = currentArrayDialog.dialogs[i];
                 StartCoroutine(NextDialog());
                 return;
             }
@@ -100,61 +100,61 @@ public class Dialogs : MonoBehaviour
     {
         dialogActive = true;
 
-        for (int i = 0; i < currrentDialog.message.Length; i++)
+        for (int i = 0; i < currentDialog.message.Length; i++)
         {
-            Message message = currrentDialog.message[i];
-            currrentPanel = panels[message.NumberPanel];
+            Message message = currentDialog.message[i];
+            currentPanel = panels[message.NumberPanel];
 
             // An empty TriggerName disables the icon animator, so the icon stays still.
             if (message.TriggerName != string.Empty)
             {
-                currrentPanel.AnimatorIcon.enabled = true;
-                currrentPanel.AnimatorIcon.SetTrigger(message.TriggerName);
+                currentPanel.AnimatorIcon.enabled = true;
+                currentPanel.AnimatorIcon.SetTrigger(message.TriggerName);
             }
             else
             {
-                currrentPanel.AnimatorIcon.enabled = false;
+                currentPanel.AnimatorIcon.enabled = false;
             }
             // Without an image, the panel keeps its previous icon.
             if (message.image)
             {
-                currrentPanel.Icon.sprite = message.image;
+                currentPanel.Icon.sprite = message.image;
             }
-            currrentPanel.Animator.SetTrigger("Play");
+            currentPanel.Animator.SetTrigger("Play");
 
             for (int j = 0; j < message.Keys.Length; j++)
             {
                 string sOriginal = LanguageManager.Instance.GetTextValue(message.Keys[j]);
                 
                 audioSource.Play();
-                currrentPanel.Text.text = string.Empty;
+                currentPanel.Text.text = string.Empty;
                 for (int k = 0; k < sOriginal.Length; k++)
                 {
-                    currrentPanel.Text.text += sOriginal[k];
+                    currentPanel.Text.text += sOriginal[k];
                     // Re-centres the text vertically as it grows. The int cast truncates before
                     // halving, so a height of 33 gives -16.
-                    currrentPanel.PanelText.anchoredPosition = new Vector3(currrentPanel.PanelText.anchoredPosition.x, (int)-currrentPanel.PanelText.sizeDelta.y / 2);
+                    currentPanel.PanelText.anchoredPosition = new Vector3(currentPanel.PanelText.anchoredPosition.x, (int)-currentPanel.PanelText.sizeDelta.y / 2);
                     yield return WFS;
                 }
-                currrentPanel.Text.text += string.Format("\n <color=#E7894EFF>{0}...</color>", LanguageManager.Instance.GetTextValue("Press any key"));
+                currentPanel.Text.text += string.Format("\n <color=#E7894EFF>{0}...</color>", LanguageManager.Instance.GetTextValue("Press any key"));
                 // After a fixed-update wait, the text is re-centred once more to include the added
                 // prompt line.
                 yield return new WaitForFixedUpdate();
-                currrentPanel.PanelText.anchoredPosition = new Vector3(currrentPanel.PanelText.anchoredPosition.x, (int)-currrentPanel.PanelText.sizeDelta.y / 2);
+                currentPanel.PanelText.anchoredPosition = new Vector3(currentPanel.PanelText.anchoredPosition.x, (int)-currentPanel.PanelText.sizeDelta.y / 2);
                 // The typing sound plays only while letters appear.
                 audioSource.Stop();
                 yield return InputSubmit;
             }
-            currrentPanel.Animator.SetTrigger("Exit");
+            currentPanel.Animator.SetTrigger("Exit");
             // Gives the exit animation time before the next message can reuse a panel.
             yield return WFSAnimationExit;
         }
         // dialogActive clears before EndDialog runs, so handlers see the dialog as finished.
         dialogActive = false;
 
-        if (currrentDialog.EndDialog != null)
+        if (currentDialog.EndDialog != null)
         {
-            currrentDialog.EndDialog.Invoke();
+            currentDialog.EndDialog.Invoke();
         }
     }
 }

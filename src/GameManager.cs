@@ -474,10 +474,10 @@ public partial class GameManager : MonoBehaviour {
                 byte[] Image = new byte[(int)(4 * imageWidth * imageHeight)];
                 SteamUtils.GetImageRGBA(avatarInt, Image, (int)(4 * imageWidth * imageHeight));
 
-                Texture2D downoloadAvatar = new Texture2D((int)imageWidth, (int)imageHeight, TextureFormat.RGBA32, false);
-                downoloadAvatar.LoadRawTextureData(Image);
-                downoloadAvatar.Apply();
-                IconPlayer = Sprite.Create(downoloadAvatar, rect, pivot);
+                Texture2D avatar = new Texture2D((int)imageWidth, (int)imageHeight, TextureFormat.RGBA32, false);
+                avatar.LoadRawTextureData(Image);
+                avatar.Apply();
+                IconPlayer = Sprite.Create(avatar, rect, pivot);
             }
         }
     }
@@ -491,27 +491,27 @@ public partial class GameManager : MonoBehaviour {
     {
         WWW day = new WWW("http://dates.example/!_Day.php");
         yield return day;
-        string[] dm = day.text.Split('/');
-        int m = System.Convert.ToInt32(dm[1]);
+        string[] date = day.text.Split('/');
+        int month = System.Convert.ToInt32(date[1]);
 
-        if (m == 12 || m == 1 || m == 2)
+        if (month == 12 || month == 1 || month == 2)
         {
             season = Season.Winter;
         }
-        else if (m >= 3 && m <= 5)
+        else if (month >= 3 && month <= 5)
         {
             season = Season.Spring;
         }
-        else if (m >= 6 && m <= 8)
+        else if (month >= 6 && month <= 8)
         {
             season = Season.Summer;
         }
-        else if (m >= 9 && m <= 11)
+        else if (month >= 9 && month <= 11)
         {
             season = Season.Autumn;
         }
 
-        Debug.Log("ReadDate = " + season + "/" + m);
+        Debug.Log("ReadDate = " + season + "/" + month);
     }
 
     /// <summary>
@@ -615,12 +615,11 @@ public partial class GameManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Debug console. couts holds the arguments. Commands that read couts[0] throw on an empty
-    /// array or a non-number.
+    /// Debug console. Commands that read arguments[0] throw on an empty array or a non-number.
     /// </summary>
-    public string ConsoleCode(string code, string[] couts)
+    public string ConsoleCode(string code, string[] arguments)
     {
-        string ensw = "DONE";
+        string answer = "DONE";
         switch (code)
         {
             case "/DATA/RELOAD/GAME":
@@ -630,17 +629,17 @@ public partial class GameManager : MonoBehaviour {
             case "/DATA/ADD/MONEY":
                 {
                     // Goes through SetPlayerScore, so amounts of 350 or more are ignored silently.
-                    data.SetPlayerScore(System.Convert.ToInt32(couts[0]));
+                    data.SetPlayerScore(System.Convert.ToInt32(arguments[0]));
                 }
                 break;
             case "/DATA/ADD/EXP":
                 {
-                    data.SetPlayerExperience(System.Convert.ToInt32(couts[0]));
+                    data.SetPlayerExperience(System.Convert.ToInt32(arguments[0]));
                 }
                 break;
             case "/DATA/ADD/LANG":
                 {
-                    data.SetLanguage(couts[0]);
+                    data.SetLanguage(arguments[0]);
                     break;
                 }
             case "/DATA/SET/DATA":
@@ -649,11 +648,11 @@ public partial class GameManager : MonoBehaviour {
                 }
                 break;
             case "/DATA/SET/NAME_PLAYER":
-                data.NamePlayer = string.Join(" ", couts);
+                data.NamePlayer = string.Join(" ", arguments);
                 break;
             case "/LOADING_SCANE":
                 {
-                    int scane = System.Convert.ToInt32(couts[0]);
+                    int scane = System.Convert.ToInt32(arguments[0]);
                     if (SceneManager.sceneCountInBuildSettings > scane)
                     {
                         LoadScane(Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(scane)));
@@ -662,7 +661,7 @@ public partial class GameManager : MonoBehaviour {
                 break;
             case "/DATA/ADD/LEVEL":
                 {
-                    int level = System.Convert.ToInt32(couts[0]);
+                    int level = System.Convert.ToInt32(arguments[0]);
                     for (int i = 0; i < level; i++)
                     {
                         data.NextLevel();
@@ -674,10 +673,10 @@ public partial class GameManager : MonoBehaviour {
                 Screen.fullScreen = data.FullScreen;
                 break;
             default:
-                ensw = "ERROR: THIS CODE IS NOT...";
+                answer = "ERROR: THIS CODE IS NOT...";
                 break;
         }
-        return string.Format("{0}::{1}::{2}", code, string.Join(" ", couts), ensw);
+        return string.Format("{0}::{1}::{2}", code, string.Join(" ", arguments), answer);
     }
 
     /// <summary>

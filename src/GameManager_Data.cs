@@ -77,24 +77,24 @@ public partial class GameManager : MonoBehaviour
         /// </summary>
         public void NewScreenResolutions()
         {
-            Resolution oldres = Screen.resolutions[Screen.resolutions.Length - 1];
-            Vector2Int res = new Vector2Int(oldres.width, oldres.height);
+            Resolution largest = Screen.resolutions[Screen.resolutions.Length - 1];
+            Vector2Int res = new Vector2Int(largest.width, largest.height);
 
-            List<Vector2Int> rllist = new List<Vector2Int>();
-            Vector2Int rl = new Vector2Int(PixelPerfectCamera.horizontalUnits, Mathf.RoundToInt(PixelPerfectCamera.horizontalUnits * ((float)res.y / res.x)));
+            List<Vector2Int> resolutions = new List<Vector2Int>();
+            Vector2Int baseResolution = new Vector2Int(PixelPerfectCamera.horizontalUnits, Mathf.RoundToInt(PixelPerfectCamera.horizontalUnits * ((float)res.y / res.x)));
 
-            Vector2Int ScreenResolution = rl;
+            Vector2Int resolution = baseResolution;
             int index = -1;
-            for (int i = 2; ScreenResolution.x <= res.x && ScreenResolution.y <= res.y ; i++)
+            for (int i = 2; resolution.x <= res.x && resolution.y <= res.y ; i++)
             {
-                rllist.Add(ScreenResolution);
-                if (OldScreenResolutions == ScreenResolution)
+                resolutions.Add(resolution);
+                if (OldScreenResolutions == resolution)
                 {
                     index = i - 2;
                 }
-                ScreenResolution = new Vector2Int(rl.x * i, rl.y * i);
+                resolution = new Vector2Int(baseResolution.x * i, baseResolution.y * i);
             }
-            _ScreenResolutions = rllist.ToArray();
+            _ScreenResolutions = resolutions.ToArray();
             SetScreenResolution(index == -1 ? _ScreenResolutions.Length - 1 : index);
         }
 

@@ -59,21 +59,21 @@ public class Health : MonoBehaviour
         {
             if (!death)
             {
-                int _health2 = Mathf.Clamp(value, 0, Maxhealth);
+                int newHealth = Mathf.Clamp(value, 0, Maxhealth);
 
                 if (hero == heroes.Enemy)
                 {
-                    if(_health2 < _health)
+                    if(newHealth < _health)
                     {
-                        GameManager.gameManager.data.NumberOfDamage += _health - _health2;
+                        GameManager.gameManager.data.NumberOfDamage += _health - newHealth;
                     }
                 }
                 if(hero == heroes.Player)
                 {
-                    GameManager.gameManager.data.NumberOfDamage += _health - _health2;
+                    GameManager.gameManager.data.NumberOfDamage += _health - newHealth;
                 }
 
-                _health = _health2;
+                _health = newHealth;
                 
                 // Any write, including healing or the initial fill in Awake, starts a flash.
                 damage = true;

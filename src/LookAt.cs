@@ -28,10 +28,10 @@ public class LookAt : MonoBehaviour
             {
                 case heroes.Player:
                     {
-                        Player a = Player.GetRandomPlayer();
-                        if (a)
+                        Player player = Player.GetRandomPlayer();
+                        if (player)
                         {
-                            TransformGoal = a.transform;
+                            TransformGoal = player.transform;
                         }
                     }
                     break;
@@ -39,10 +39,10 @@ public class LookAt : MonoBehaviour
                     {
                         if (SpawnManager.spawnManager)
                         {
-                        GameObject a = SpawnManager.spawnManager.GetRandomEnemy();
-                        if (a)
+                        GameObject enemy = SpawnManager.spawnManager.GetRandomEnemy();
+                        if (enemy)
                             {
-                                TransformGoal = a.transform;
+                                TransformGoal = enemy.transform;
                             }
                         }
                     }
@@ -76,10 +76,10 @@ public class LookAt : MonoBehaviour
                     // becomes an immediate snap.
                     speed *= 2;
                 }
-                Vector2 a_rotation = TransformGoal.position - transform.position;
+                Vector2 direction = TransformGoal.position - transform.position;
                 // The -90 makes the local up axis face the target rather than the right axis.
-                float acos = Mathf.Atan2(a_rotation.y, a_rotation.x) * Mathf.Rad2Deg - 90;
-                transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.AngleAxis(acos, Vector3.forward), Time.fixedDeltaTime * speed);
+                float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg - 90;
+                transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.AngleAxis(angle, Vector3.forward), Time.fixedDeltaTime * speed);
             }
         }
     }

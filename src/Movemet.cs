@@ -32,9 +32,9 @@ public class Movemet : MonoBehaviour
         {
             // With movUp, the object travels along its own up axis at velocity.y; otherwise along
             // velocity in world space.
-            Vector2 a = movUp ? (Vector2)transform.up * velocity.y * Time.deltaTime : velocity * Time.deltaTime;
+            Vector2 step = movUp ? (Vector2)transform.up * velocity.y * Time.deltaTime : velocity * Time.deltaTime;
 
-            transform.position += (Vector3)Libraries.PixelPerfect.PixelPerfectMovement(a, ref distBuffer);
+            transform.position += (Vector3)Libraries.PixelPerfect.PixelPerfectMovement(step, ref distBuffer);
             transform.eulerAngles += rot * Time.deltaTime;
         }
     }

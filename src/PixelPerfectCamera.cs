@@ -104,11 +104,11 @@ public class PixelPerfectCamera : MonoBehaviour
 
         Camera.orthographicSize = Screen.height / (Libraries.PixelPerfect.GetNearestMultiple(Zoom, 1) * 2);
         screenResolution.x = horizontalUnits;
-        float i = (float)Camera.pixelHeight / Camera.pixelWidth;
+        float aspect = (float)Camera.pixelHeight / Camera.pixelWidth;
 
         // Height follows the aspect ratio and is made even: 480 at 16:9 gives 270, then 270.
-        int j = Mathf.RoundToInt(screenResolution.x * i);
-        screenResolution.y = (j % 2 == 0) ? j : j + 1;
+        int height = Mathf.RoundToInt(screenResolution.x * aspect);
+        screenResolution.y = (height % 2 == 0) ? height : height + 1;
     }
 
     private void OnRenderImage(RenderTexture source, RenderTexture destination)

@@ -144,7 +144,7 @@ public class SpawnManager : MonoBehaviour
     Animator imageAnimator;
 
     bool finish;
-    bool nabor = true;
+    bool typing = true;
     bool _pause;
     GameManager.Data startdata;
 
@@ -217,7 +217,7 @@ public class SpawnManager : MonoBehaviour
         cooldown = Cooldown;
         StartCoroutine(seriesKills());
 
-        nabor = true;
+        typing = true;
         StartCoroutine(NextWave());
 
         if (StartLevel != null) StartLevel.Invoke(levelActive, 0);
@@ -225,9 +225,9 @@ public class SpawnManager : MonoBehaviour
 
     void Update()
     {
-        // nabor stays true while an announcement or the result screen is running, and spawning
+        // typing stays true while an announcement or the result screen is running, and spawning
         // waits until it clears. finish stops all spawning once a result has been chosen.
-        if (nabor == false && finish == false)
+        if (typing == false && finish == false)
         {
             if (Player.GetPlayers().Count > 0)
             {
@@ -253,7 +253,7 @@ public class SpawnManager : MonoBehaviour
                         {
                             if (_levelSettings.Finish() == false)
                             {
-                                // NextWave sets nabor to true on its first line, so this branch
+                                // NextWave sets typing to true on its first line, so this branch
                                 // stops Update until the announcement ends. That keeps the
                                 // coroutine from being started twice.
                                 StartCoroutine(NextWave());
@@ -532,9 +532,9 @@ public class SpawnManager : MonoBehaviour
     }
     IEnumerator StatsText(bool victory, int _numberOfKills, int _numberOfDamage, float _gameTime)
     {
-        // Setting nabor to true here keeps Update from spawning while the result is being
+        // Setting typing to true here keeps Update from spawning while the result is being
         // animated.
-        nabor = true;
+        typing = true;
         yield return WFS;
         if (dialogs != null)
         {
@@ -572,26 +572,26 @@ public class SpawnManager : MonoBehaviour
         // Integer division picks a step so the kill counter takes about 20 ticks. For example, 45
         // kills gives 45 / 20 = 2, so the counter reads 0, 2, 4, … 44. Below 20 kills the step is
         // raised to 1, so every value is shown.
-        float k = Mathf.RoundToInt(_numberOfKills / 20);
-        if (k < 1)
+        float step = Mathf.RoundToInt(_numberOfKills / 20);
+        if (step < 1)
         {
-            k = 1;
+            step = 1;
         }
         audioSourceMassager.Play();
-        string _text = SmartLocalization.LanguageManager.Instance.GetTextValue("Kills");
-        string __text = string.Empty;
-        for (int i = 0; i < _text.Length; i++)
+        string label = SmartLocalization.LanguageManager.Instance.GetTextValue("Kills");
+        string typed = string.Empty;
+        for (int i = 0; i < label.Length; i++)
         {
-            __text += _text[i];
+            typed += label[i];
             // The label is typed one character at a time in a rich-text colour tag, so the tag
             // stays balanced on every frame.
-            UIStats.text = string.Format("{0}{1}{2}{3}", "<color=#E7894EFF>", __text, ":", "</color>");
+            UIStats.text = string.Format("{0}{1}{2}{3}", "<color=#E7894EFF>", typed, ":", "</color>");
             yield return WFS;
         }
         // The typed label is kept so each counter value is appended to the same prefix.
         string text = UIStats.text;
 
-        for (float i = 0; i <= _numberOfKills; i += k)
+        for (float i = 0; i <= _numberOfKills; i += step)
         {
             UIStats.text = text + i;
             yield return WFS;
@@ -600,21 +600,21 @@ public class SpawnManager : MonoBehaviour
         text = UIStats.text;
         yield return WFS;
 
-        _text = SmartLocalization.LanguageManager.Instance.GetTextValue("Damage");
-        __text = string.Empty;
-        for (int i = 0; i < _text.Length; i++)
+        label = SmartLocalization.LanguageManager.Instance.GetTextValue("Damage");
+        typed = string.Empty;
+        for (int i = 0; i < label.Length; i++)
         {
-            __text += _text[i];
-            UIStats.text = text + string.Format("{0}{1}{2}{3}", "<color=#E7894EFF>", __text, ":", "</color>");
+            typed += label[i];
+            UIStats.text = text + string.Format("{0}{1}{2}{3}", "<color=#E7894EFF>", typed, ":", "</color>");
             yield return WFS;
         }
         text = UIStats.text;
-        k = Mathf.RoundToInt(_numberOfDamage / 20);
-        if (k < 1)
+        step = Mathf.RoundToInt(_numberOfDamage / 20);
+        if (step < 1)
         {
-            k = 1;
+            step = 1;
         }
-        for (float i = 0; i <= _numberOfDamage; i += k)
+        for (float i = 0; i <= _numberOfDamage; i += step)
         {
             UIStats.text = text + i;
             yield return WFS;
@@ -622,27 +622,27 @@ public class SpawnManager : MonoBehaviour
         UIStats.text += "  |  ";
         text = UIStats.text;
         yield return WFS;
-        _text = SmartLocalization.LanguageManager.Instance.GetTextValue("Time");
-        __text = string.Empty;
-        for (int i = 0; i < _text.Length; i++)
+        label = SmartLocalization.LanguageManager.Instance.GetTextValue("Time");
+        typed = string.Empty;
+        for (int i = 0; i < label.Length; i++)
         {
-            __text += _text[i];
-            UIStats.text = text + string.Format("{0}{1}{2}{3}", "<color=#E7894EFF>", __text, ":", "</color>");
+            typed += label[i];
+            UIStats.text = text + string.Format("{0}{1}{2}{3}", "<color=#E7894EFF>", typed, ":", "</color>");
             yield return WFS;
         }
         text = UIStats.text;
         // The step is one twentieth of the end value, since gameTime * 60 / (gameTime * 3) = 20.
         // The counter therefore takes about 21 ticks for any length of game. For example, a
         // gameTime of 2 counts 0, 6, 12, … 120.
-        k = _gameTime * 3;
-        for (float i = 0; i <= _gameTime * 60 + k / 2; i += k)
+        step = _gameTime * 3;
+        for (float i = 0; i <= _gameTime * 60 + step / 2; i += step)
         {
             UIStats.text = text + (Mathf.Round(i * 100) / 100);
             yield return WFS;
         }
         UIStats.text += "c";
         audioSourceMassager.Stop();
-        nabor = false;
+        typing = false;
 
         // On the final victory the game returns to the main menu after 4 seconds and a key press.
         if (victory == true && finishgame == true)
@@ -656,13 +656,13 @@ public class SpawnManager : MonoBehaviour
 
     IEnumerator NextWave()
     {
-        nabor = true;
+        typing = true;
         yield return WFS;
         if (dialogs != null)
         {
             yield return new WaitWhile(() => dialogs.DialogActive());
         }
-        string _text = string.Empty;
+        string text = string.Empty;
         if (OpenWorld == false)
         {
             // Read whether another wave follows before NextWave advances numberWave. Otherwise the
@@ -673,28 +673,28 @@ public class SpawnManager : MonoBehaviour
 
             if (_levelSettings._waveSettings.GetBoss())
             {
-                _text = SmartLocalization.LanguageManager.Instance.GetTextValue(keyTextBoss);
+                text = SmartLocalization.LanguageManager.Instance.GetTextValue(keyTextBoss);
             }
             else
             {
                 if (next == true)
                 {
-                    _text = _levelSettings.GetNumberWave().ToString() + " " + SmartLocalization.LanguageManager.Instance.GetTextValue(keyTextWave);
+                    text = _levelSettings.GetNumberWave().ToString() + " " + SmartLocalization.LanguageManager.Instance.GetTextValue(keyTextWave);
                 }
                 else
                 {
-                    _text = SmartLocalization.LanguageManager.Instance.GetTextValue(keyTextEndWave);
+                    text = SmartLocalization.LanguageManager.Instance.GetTextValue(keyTextEndWave);
                 }
             }
         }
         else
         {
-            _text = SmartLocalization.LanguageManager.Instance.GetTextValue(keyOpenWorld);
+            text = SmartLocalization.LanguageManager.Instance.GetTextValue(keyOpenWorld);
         }
         audioSourceMassager.Play();
-        for (int i = 0; i < _text.Length; i++)
+        for (int i = 0; i < text.Length; i++)
         {
-            UITextMassager.text += _text[i];
+            UITextMassager.text += text[i];
             yield return WFS;
         }
         audioSourceMassager.Stop();
@@ -702,9 +702,9 @@ public class SpawnManager : MonoBehaviour
         audioSourceMassager.Play();
         // Characters are removed from the end down to the first one. The text is then cleared in
         // full below.
-        for (int i = _text.Length - 1; i > 0; i--)
+        for (int i = text.Length - 1; i > 0; i--)
         {
-            UITextMassager.text = _text.Remove(i);
+            UITextMassager.text = text.Remove(i);
             yield return WFS;
         }
         audioSourceMassager.Stop();
@@ -725,7 +725,7 @@ public class SpawnManager : MonoBehaviour
         {
             yield return new WaitWhile(() => dialogs.DialogActive());
         }
-        nabor = false;
+        typing = false;
         // The enemy clip plays at the start of roughly one wave in three.
         if (Random.Range(0, 3) == 0)
         {
@@ -859,7 +859,7 @@ public class SpawnManager : MonoBehaviour
         [SerializeField]
         [Header("Пауза между боссами")]
         float cooldownBoss;
-        float _cooldownBooss;
+        float _cooldownBoss;
         [SerializeField]
         [Header("Бонусы")]
         GameObject[] Bonuses;
@@ -913,10 +913,10 @@ public class SpawnManager : MonoBehaviour
         }
         public GameObject SpawnBoss()
         {
-            _cooldownBooss += Time.deltaTime;
-            if (_cooldownBooss > cooldownBoss)
+            _cooldownBoss += Time.deltaTime;
+            if (_cooldownBoss > cooldownBoss)
             {
-                _cooldownBooss = 0;
+                _cooldownBoss = 0;
                 return _waveSettings.SpawnBoss();
             }
             return null;

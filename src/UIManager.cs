@@ -44,9 +44,9 @@ public class UIManager : MonoBehaviour
             if (stateUI.activeSelf)
             {
                 string DictionaryAudioClips = string.Empty;
-                foreach (KeyValuePair<AudioClip, int> list in AudioManager.audioManager.GetDictionaryAudioClips())
+                foreach (KeyValuePair<AudioClip, int> pair in AudioManager.audioManager.GetDictionaryAudioClips())
                 {
-                    DictionaryAudioClips += string.Format("{0} :: {1}\n", list.Key.name, list.Value);
+                    DictionaryAudioClips += string.Format("{0} :: {1}\n", pair.Key.name, pair.Value);
                 }
                 statsText.text = string.Format("{0}\n{1}\nDictionaryAudioClips.Count: {2}\n{3}\nCursorLockMode = {4}",
                               Screen.currentResolution.ToString(), Mathf.Round(1 / Time.unscaledDeltaTime),
@@ -144,15 +144,15 @@ public class UIManager : MonoBehaviour
         {
             if (CloseMenu[i])
             {
-                float a = CloseMenu[i].alpha;
-                a -= Time.unscaledDeltaTime * 2f;
-                if (a <= 0)
+                float alpha = CloseMenu[i].alpha;
+                alpha -= Time.unscaledDeltaTime * 2f;
+                if (alpha <= 0)
                 {
                     CloseMenu[i].alpha = 0;
                     CloseMenu[i].gameObject.SetActive(false);
                     CloseMenu.RemoveAt(i);
                 }
-                else { CloseMenu[i].alpha = a; }
+                else { CloseMenu[i].alpha = alpha; }
             }
             else
                 CloseMenu.RemoveAt(i);
@@ -178,10 +178,10 @@ public class UIManager : MonoBehaviour
                 // First word is the command and the rest its arguments, e.g. "give 3 gold" gives
                 // code "give" and arguments "3", "gold".
                 string[] code = InputFieldConsole.text.Split(' ');
-                string[] text = new string[code.Length - 1];
-                for (int i = 0; i < text.Length; i++)
-                    text[i] = code[i + 1];
-                UpdatingConsole(GameManager.gameManager.ConsoleCode(code[0], text), string.Empty, LogType.Warning);
+                string[] arguments = new string[code.Length - 1];
+                for (int i = 0; i < arguments.Length; i++)
+                    arguments[i] = code[i + 1];
+                UpdatingConsole(GameManager.gameManager.ConsoleCode(code[0], arguments), string.Empty, LogType.Warning);
 
                 InputFieldConsole.text = string.Empty;
             }

@@ -306,22 +306,22 @@ public class UIMenu : MonoBehaviour
     private void SetChapter(LanguageManager lm)
     {
         // A finished game shows the last chapter. Otherwise the active chapter is shown.
-        int _chapter = GameManager.gameManager.data.FinishGame() ? GameManager.gameManager.Chapters.Length - 1 : GameManager.gameManager.data.activeChapter;
+        int chapterIndex = GameManager.gameManager.data.FinishGame() ? GameManager.gameManager.Chapters.Length - 1 : GameManager.gameManager.data.activeChapter;
         // Number of chapter icons to unlock, capped by the icons in the scene. For example,
         // chapter index 2 with 5 icons unlocks 3 icons, and index 7 with 5 icons unlocks 5.
-        int maximumAvailabe = (_chapter < Chapters.Length) ? _chapter + 1 : Chapters.Length;
+        int maximumAvailable = (chapterIndex < Chapters.Length) ? chapterIndex + 1 : Chapters.Length;
 
         //прорисовка доступных глав
-        for (int i = 0; i < maximumAvailabe; i++)
+        for (int i = 0; i < maximumAvailable; i++)
         {
             Chapters[i].sprite = ChapterTrue;
         }
 
         // Only the marker for the furthest available chapter is switched on. The markers are never
         // switched off here.
-        LinePoints[maximumAvailabe - 1].SetActive(true);
+        LinePoints[maximumAvailable - 1].SetActive(true);
 
-        GameManager.Chapter _Chapters = GameManager.gameManager.Chapters[_chapter];
+        GameManager.Chapter chapter = GameManager.gameManager.Chapters[chapterIndex];
 
         #region Level Information
         if (ChapterNameLanguage)
@@ -330,13 +330,13 @@ public class UIMenu : MonoBehaviour
             // Name". The string tables must contain keys in this form for every chapter.
             ChapterNameLanguage.text = string.Format("{0} {1} - \"{2}\"",
                                        lm.GetTextValue("Chapter"),
-                                       _chapter + 1,
-                                       lm.GetTextValue("Chapter " + (_chapter + 1) + " Name"));
+                                       chapterIndex + 1,
+                                       lm.GetTextValue("Chapter " + (chapterIndex + 1) + " Name"));
         }
 
         if (ChapterDiscrirtionLanguage)
         {
-            ChapterDiscrirtionLanguage.text = lm.GetTextValue("Chapter " + (_chapter + 1) + " Discription");
+            ChapterDiscrirtionLanguage.text = lm.GetTextValue("Chapter " + (chapterIndex + 1) + " Discription");
         }
         #endregion
 
@@ -346,7 +346,7 @@ public class UIMenu : MonoBehaviour
             if (LevelLine)
             {
                 // Fraction of the chapter done. For example, level 3 of 10 fills the line to 0.3.
-                LevelLine.fillAmount = (float)GameManager.gameManager.data.activeLevel / _Chapters.MaxLevels;
+                LevelLine.fillAmount = (float)GameManager.gameManager.data.activeLevel / chapter.MaxLevels;
             }
 
             if (LevelText)
@@ -354,7 +354,7 @@ public class UIMenu : MonoBehaviour
                 LevelText.text = string.Format("{0} {1}/{2}",
                                  PassedPatch,
                                  GameManager.gameManager.data.activeLevel.ToString(),
-                                 _Chapters.MaxLevels.ToString());
+                                 chapter.MaxLevels.ToString());
             }
         }
         else
@@ -362,14 +362,14 @@ public class UIMenu : MonoBehaviour
             if (LevelLine)
             {
                 // A finished game always shows a full line and "max/max".
-                LevelLine.fillAmount = (float)_Chapters.MaxLevels / _Chapters.MaxLevels;
+                LevelLine.fillAmount = (float)chapter.MaxLevels / chapter.MaxLevels;
             }
 
             if (LevelText)
             {
                 LevelText.text = string.Format("{0} {1}/{2}", PassedPatch,
-                                 _Chapters.MaxLevels.ToString(),
-                                 _Chapters.MaxLevels.ToString());
+                                 chapter.MaxLevels.ToString(),
+                                 chapter.MaxLevels.ToString());
             }
         }
         #endregion
@@ -649,7 +649,7 @@ public class UIMenu : MonoBehaviour
     {
         /// Загружаем выбранную экипировку
         //Центральное обвесы
-        GameManager.Item GD = GameManager.gameManager.data.GetItemsDressedCentral();
+        GameManager.Item dressedItem = GameManager.gameManager.data.GetItemsDressedCentral();
 
         // Each equipped preview is destroyed and rebuilt, so switching items never leaves two
         // previews in one slot.
@@ -658,55 +658,55 @@ public class UIMenu : MonoBehaviour
             Destroy(ItemsDressedCentralPlayer);
         }
 
-        if (GD != null)
+        if (dressedItem != null)
         {
             // The preview is placed under PlayerWeaponsUI, at its position.
-            ItemsDressedCentralPlayer = Instantiate(GD.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
+            ItemsDressedCentralPlayer = Instantiate(dressedItem.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
         }
 
-        ItemsDressedCentral.SetData(GD);
+        ItemsDressedCentral.SetData(dressedItem);
 
         //латеральное обвесы
-        GD = GameManager.gameManager.data.GetItemsDressedLateral();
+        dressedItem = GameManager.gameManager.data.GetItemsDressedLateral();
 
         if (ItemsDressedLateralPlayer)
         {
             Destroy(ItemsDressedLateralPlayer);
         }
 
-        if (GD != null)
+        if (dressedItem != null)
         {
-            ItemsDressedLateralPlayer = Instantiate(GD.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
+            ItemsDressedLateralPlayer = Instantiate(dressedItem.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
         }
 
-        ItemsDressedLateral.SetData(GD);
+        ItemsDressedLateral.SetData(dressedItem);
 
         //Экстремальное обвесы
-        GD = GameManager.gameManager.data.GetItemsDressedExtreme();
+        dressedItem = GameManager.gameManager.data.GetItemsDressedExtreme();
 
         if (ItemsDressedExtremePlayer)
         {
             Destroy(ItemsDressedExtremePlayer);
         }
 
-        if (GD != null)
+        if (dressedItem != null)
         {
-            ItemsDressedExtremePlayer = Instantiate(GD.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
+            ItemsDressedExtremePlayer = Instantiate(dressedItem.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
         }
 
-        ItemsDressedExtreme.SetData(GD);
+        ItemsDressedExtreme.SetData(dressedItem);
 
         //Сикны для корабля
-        GD = GameManager.gameManager.data.GetItemsDressedSkin();
+        dressedItem = GameManager.gameManager.data.GetItemsDressedSkin();
 
         if (ItemsDressedSkinPlayer)
         {
             Destroy(ItemsDressedSkinPlayer);
         }
 
-        if (GD != null)
+        if (dressedItem != null)
         {
-            ItemsDressedSkinPlayer = Instantiate(GD.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
+            ItemsDressedSkinPlayer = Instantiate(dressedItem.UI, PlayerWeaponsUI.position, PlayerWeaponsUI.localRotation, PlayerWeaponsUI);
         }
 
         /// обновить магазин
@@ -911,21 +911,21 @@ public class UIMenu : MonoBehaviour
         // activeChapter.
         if (!GameManager.gameManager.data.FinishGame())
         {
-            GameManager.Chapter chapters = GameManager.gameManager.Chapters[GameManager.gameManager.data.activeChapter];
+            GameManager.Chapter chapter = GameManager.gameManager.Chapters[GameManager.gameManager.data.activeChapter];
 
             if (GameManager.gameManager.data.activeLevel == 0)
             {
-                GameManager.LoadScane(chapters.ScreencaverName);
+                GameManager.LoadScane(chapter.ScreencaverName);
             }
             else
             {
-                GameManager.LoadScane(chapters.ScaneName);
+                GameManager.LoadScane(chapter.ScaneName);
             }
         }
         else
         {
-            GameManager.Chapter chapters = GameManager.gameManager.Chapters[GameManager.gameManager.Chapters.Length - 1];
-            GameManager.LoadScane(chapters.ScaneName);
+            GameManager.Chapter chapter = GameManager.gameManager.Chapters[GameManager.gameManager.Chapters.Length - 1];
+            GameManager.LoadScane(chapter.ScaneName);
         }
     }
 
