@@ -115,7 +115,7 @@ public class UIManager : MonoBehaviour
         SceneManager.sceneLoaded += OnSceneLoaded; //Регистрация обработчика-делегата
 
         // Requires GameManager to exist before this Awake.
-        GameManager.gameManager.data.newScreenResolution += SetKCursore;
+        GameManager.gameManager.data.newScreenResolution += SetCursorRatio;
 
         DontDestroyOnLoad(gameObject);
 
@@ -224,16 +224,16 @@ public class UIManager : MonoBehaviour
         }
     }
 
-    Vector2 kCursore;
+    Vector2 cursorRatio;
 
 
     /// <summary>
     /// Ratio of real screen size to the pixel-perfect resolution, e.g. 1920/480 gives 4; integer
     /// division truncates if the resolution is stored as integers.
     /// </summary>
-    private void SetKCursore()
+    private void SetCursorRatio()
     {
-        kCursore = new Vector2(Screen.currentResolution.width / PixelPerfectCamera.pixelPerfectCamera.GetScreenResolution().x,
+        cursorRatio = new Vector2(Screen.currentResolution.width / PixelPerfectCamera.pixelPerfectCamera.GetScreenResolution().x,
                           Screen.currentResolution.height / PixelPerfectCamera.pixelPerfectCamera.GetScreenResolution().y);
     }
 
